@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class CameraPanTrigger : Trigger
+{
+    [SerializeField]
+    private GameObject objectToPanTo;
+
+    [SerializeField]
+    private float panInDuration;
+
+    [SerializeField]
+    private float waitOnTargetDuration;
+
+    [SerializeField]
+    private AudioClip clipToPlay;
+
+    public override void Activate(AbstractSwitch activator)
+    {
+        Player player = Utils.ExpectComponentInLoadedScenes<Player>();
+        SingletonComponent<CameraController>.Instance.ShowCameraPan(panInDuration, waitOnTargetDuration, objectToPanTo);
+        if (clipToPlay != null)
+        {
+            SingletonComponent<CameraController>.Instance.StartCoroutine(SingletonComponent<CameraController>.Instance.PlayPanSound(panInDuration, clipToPlay));
+        }
+        else
+        {
+            Debug.Log("CameraPanTrigger: No audio clip to play here. Was this deliberate?");
+        }
+        player.SetCinematicFlag(true);
+        Destroy(gameObject);
+    }
+
+    public override void Deactivate(AbstractSwitch activator)
+    {
+    }
+    public override bool IsActive => false;
+}

@@ -1,0 +1,10 @@
+using RSG;
+
+public class CinematicState : AbstractState {
+
+    public void OnUpdate(bool cinematicActive) {
+        if (!cinematicActive) {
+            Parent.PopState();
+        }
+    }
+}
