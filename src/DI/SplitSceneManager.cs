@@ -115,7 +115,7 @@ public class SplitSceneManager: ISplitSceneManager {
 			}
 			return asyncLoadScene.progress >= 0.9f;
 		}).Then(() => {
-			return SetUpNewScene(SceneManager.GetSceneAt(sceneIndex), asyncLoadScene, spawnPointName, scenesToUnload);
+			return SetUpNewScene(SceneManager.GetSceneByBuildIndex(sceneIndex), asyncLoadScene, spawnPointName, scenesToUnload);
 		}).Catch((ex) => {
 			UnityEngine.Debug.LogException(ex);
 		});

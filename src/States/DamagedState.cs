@@ -1,6 +1,5 @@
 using RSG;
 using UnityEngine;
-using RSG.SceneQuery;
 
 public class DamagedState : AbstractState {
     [SerializeField]

@@ -1,6 +1,7 @@
 using System;
 
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -13,12 +14,40 @@ public class LoadingScreen : MonoBehaviour
     [SerializeField]
     private float maxMovementSpeed = 1;
 
+    [SerializeField]
+    [Tooltip("Build index of the room loaded when the Shared scene is loaded alone.")]
+    private int firstRoomBuildIndex;
+
+    [RSG.Dependency]
+    public ISplitSceneManager SplitSceneManager { get; set; }
+
     /// <summary>
     /// Set up the loading bar if it exists
     /// </summary>
     private void Awake()
     {
         loadingBar = Utils.ExpectComponentInChildren<Slider>(gameObject);
+    }
+
+    /// <summary>
+    /// When the Shared scene is loaded with no room, load the first room showing the progress
+    /// </summary>
+    private void Start()
+    {
+        if (SceneManager.sceneCount > 1)
+        {
+            SetActive(false);
+            return;
+        }
+
+        App.ResolveDependencies(this);
+        SplitSceneManager.NotifySceneLoadProgress += SplitSceneManager_NotifySceneLoadProgress;
+        SetActive(true);
+        SplitSceneManager.SwitchToScene(firstRoomBuildIndex, PlayerSpawnPoint.defaultName).Then(() =>
+        {
+            SplitSceneManager.NotifySceneLoadProgress -= SplitSceneManager_NotifySceneLoadProgress;
+            SetActive(false);
+        });
     }
 
     /// <summary>

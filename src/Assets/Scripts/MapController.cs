@@ -39,6 +39,7 @@ public class MapController : MonoBehaviour
     [SerializeField]
     [Tooltip("Whether or not the map is accessible to the player yet.")]
     public static bool mapAvailable = false;
+    public static bool showUnvisitedRooms = false; //Set by the player's BeeSense buff
 
     string[] act2Rooms = { "A2R1", "A2R2", "A2 Hub", "A2R5R6", "A2R9", "A2R7", "A2R13R18", "A2R14", "A2R15R16", "A2 SE Outside", "A2 Effigy Pre", "A2R31" }; //Whenever a new room is added late to the game, it will need to be added here.
     private HashSet<string> visitedRooms = new HashSet<string>(); //To easily check if a room is already in visistedRooms
@@ -163,7 +164,7 @@ public class MapController : MonoBehaviour
                     }
                     else
                     {
-                        SetRoomColour(room, unvisitedRoomColour, unvisitedAlpha);
+                        SetRoomColour(room, unvisitedRoomColour, showUnvisitedRooms ? currentAndVisitedAlpha : unvisitedAlpha);
                     }
                 }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.Combat;
 
 [RequireComponent(typeof(HealthOrbDropper))]
 public class CuttableFlower : MonoBehaviour, IHittable

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using RSG;
 using System.Collections.Generic;
-using GameAnalyticsSDK;
 
 [RequireComponent(typeof(HealthOrbDropper))]
 public abstract class Enemy : MonoBehaviour, IHittable
@@ -192,6 +191,7 @@ public abstract class Enemy : MonoBehaviour, IHittable
         }
 
         GuiltController.RegisterEnemyDeath();
+        if (lastAttacker is Player) ((Player)lastAttacker).RegisterKill();
     }
 
     // Resume time after 'seconds' seconds. NOTE: the enemy will still count down even in the freeze.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using RSG;
 
 public class IncrementKeyCounterTrigger : Trigger
 {

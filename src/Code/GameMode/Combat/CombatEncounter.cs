@@ -105,7 +105,7 @@ public class CombatEncounter
 
 			if (persistState)
 			{
-                this.persistenceManager.RecordEntryInScene(identifier, currentWave);
+                this.persistenceManager.RecordEntryGlobal(identifier, nextWaveToTrigger);
             }
 		}
 
@@ -131,7 +131,7 @@ public class CombatEncounter
 
             if (persistState)
             {
-                this.persistenceManager.RecordEntryInScene(identifier + "_EndTriggered", true);
+                this.persistenceManager.RecordEntryGlobal(identifier + "_EndTriggered", true);
             }
         }
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using FluentBehaviourTree;
 using UnityEngine;
+using RSG;
 
 public class HoneySlime : Enemy
 {

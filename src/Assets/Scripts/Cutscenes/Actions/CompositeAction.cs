@@ -25,13 +25,13 @@ namespace Assets.Code.Cutscenes.Actions
 
 		public Cutscene.Status Update(float deltaTime)
 		{
-			var allFinished = false;
+			var allFinished = true;
 
 			foreach (var action in Actions)
 			{
-				if (action.Update(deltaTime) == Cutscene.Status.Finished)
+				if (action.Update(deltaTime) != Cutscene.Status.Finished)
 				{
-					allFinished = true;
+					allFinished = false;
 				}
 			}
 

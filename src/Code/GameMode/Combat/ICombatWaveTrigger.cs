@@ -1,0 +1,7 @@
+/// <summary>
+/// A condition that starts a combat wave.
+/// </summary>
+public interface ICombatWaveTrigger
+{
+	bool Check(CombatWave currentWave);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IAttacker
+{
+	Vector3 GetPosition();
+}

@@ -1,0 +1,6 @@
+public interface IHittable
+{
+	void DealDamage(float damageToDeal, IAttacker attacker);
+
+	void KnockBack(IAttacker attacker);
+}

@@ -1,0 +1,270 @@
+// Stand-in for the Unity engine: UnityEngine.Object — the base of every engine object and asset.
+// Destroyed objects compare equal to null; Destroy is deferred to the end of the frame; Instantiate
+// clones a GameObject with its children and components (copying fields, remapping references to the
+// original's own objects onto the clone).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int nextInstanceId;
+
+		int instanceId = ++nextInstanceId;
+		string objectName = "";
+		internal bool destroyed;
+
+		public string name
+		{
+			get { return GetObjectName(); }
+			set { SetObjectName(value); }
+		}
+
+		internal virtual string GetObjectName() { return objectName; }
+		internal virtual void SetObjectName(string value) { objectName = value; }
+
+		public HideFlags hideFlags { get; set; }
+
+		public int GetInstanceID() { return instanceId; }
+
+		public override string ToString() { return (IsNull(this) ? "null" : name) + " (" + GetType().FullName + ")"; }
+		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && IsNull(this)); }
+		public override int GetHashCode() { return instanceId; }
+
+		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+
+		public static bool operator ==(Object a, Object b)
+		{
+			bool aNull = IsNull(a), bNull = IsNull(b);
+			if (aNull || bNull) return aNull && bNull;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object exists) { return !IsNull(exists); }
+
+		// ---- Destroy ----
+
+		public static void Destroy(Object obj) { Engine.ScheduleDestroy(obj, 0f); }
+		public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
+		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
+		public static void DestroyObject(Object obj) { Destroy(obj); }
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go == null) return;
+			SceneManagement.SceneManager.MoveToDontDestroyOnLoad(go.transform.root.gameObject);
+		}
+
+		// ---- Find ----
+
+		public static T FindObjectOfType<T>() where T : Object
+		{
+			return (T)FindObjectOfType(typeof(T));
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+		}
+
+		public static Object FindObjectOfType(Type type)
+		{
+			return FindObjectsOfType(type).FirstOrDefault();
+		}
+
+		/// Components (of any kind, interfaces allowed) and GameObjects on active objects of the loaded scenes.
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var found = new List<Object>();
+			foreach (GameObject go in Engine.LiveGameObjects())
+			{
+				if (type.IsInstanceOfType(go)) found.Add(go);
+				foreach (Component c in go.components)
+				{
+					if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
+				}
+			}
+			return found.ToArray();
+		}
+
+		// ---- Instantiate ----
+
+		public static Object Instantiate(Object original)
+		{
+			return Clone(original, null, false, Vector3.zero, Quaternion.identity, true);
+		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			return Clone(original, null, true, position, rotation, true);
+		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+		{
+			return Clone(original, parent, true, position, rotation, true);
+		}
+		public static Object Instantiate(Object original, Transform parent)
+		{
+			return Clone(original, parent, false, Vector3.zero, Quaternion.identity, false);
+		}
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+		{
+			return Clone(original, parent, false, Vector3.zero, Quaternion.identity, instantiateInWorldSpace);
+		}
+		public static T Instantiate<T>(T original) where T : Object
+		{
+			return (T)Instantiate((Object)original);
+		}
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+		{
+			return (T)Instantiate((Object)original, position, rotation);
+		}
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+		{
+			return (T)Instantiate((Object)original, position, rotation, parent);
+		}
+		public static T Instantiate<T>(T original, Transform parent) where T : Object
+		{
+			return (T)Instantiate((Object)original, parent);
+		}
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+		{
+			return (T)Instantiate((Object)original, parent, worldPositionStays);
+		}
+
+		static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation, bool worldSpace)
+		{
+			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+
+			GameObject sourceRoot = original as GameObject ?? (original as Component)?.gameObject;
+			if (sourceRoot == null)
+			{
+				// A plain asset: a shallow copy with its own identity.
+				Object copy = (Object)original.MemberwiseClone();
+				copy.instanceId = ++nextInstanceId;
+				copy.destroyed = false;
+				copy.name = original.name + "(Clone)";
+				return copy;
+			}
+
+			var map = new Dictionary<Object, Object>();
+			GameObject cloneRoot = CloneHierarchy(sourceRoot, map);
+			cloneRoot.name = sourceRoot.name + "(Clone)";
+			foreach (var pair in map)
+			{
+				if (pair.Key is Component source && !(source is Transform)) CopyFields(source, (Component)pair.Value, map);
+			}
+
+			// The clone starts where the original is in the world, then goes under its parent and/or to the given pose.
+			Transform t = cloneRoot.transform;
+			t.localPosition = sourceRoot.transform.position;
+			t.localRotation = sourceRoot.transform.rotation;
+			t.localScale = sourceRoot.transform.lossyScale;
+			Engine.PlaceInstantiatedRoot(cloneRoot, parent, worldSpace, placed, position, rotation);
+			return map[original];
+		}
+
+		// Creates the clone's objects (no messages yet); the transforms' local values are copied.
+		static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map)
+		{
+			var clone = new GameObject(source.name, true);
+			map[source] = clone;
+			clone.tag = source.tag;
+			clone.layer = source.layer;
+			clone.activeSelfValue = source.activeSelf;
+			Transform st = source.transform;
+			if (st is RectTransform) clone.ReplaceTransform(new RectTransform());
+			Transform ct = clone.transform;
+			map[st] = ct;
+			ct.CopyLocalFrom(st);
+			foreach (Component c in source.components)
+			{
+				if (c is Transform || c.destroyed) continue;
+				Component copy = clone.CreateComponent(c.GetType());
+				map[c] = copy;
+			}
+			foreach (Transform child in st.children)
+			{
+				GameObject childClone = CloneHierarchy(child.gameObject, map);
+				childClone.transform.AttachTo(ct);
+			}
+			return clone;
+		}
+
+		static readonly Type[] engineBases = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
+
+		// The game's scripts: Unity copies serialized fields (public or [SerializeField]). The engine's own
+		// components (this assembly): their whole state.
+		static void CopyFields(Component source, Component target, Dictionary<Object, Object> map)
+		{
+			if (source is Behaviour sb) ((Behaviour)target).enabledValue = sb.enabledValue;
+			for (Type type = source.GetType(); type != null && Array.IndexOf(engineBases, type) < 0; type = type.BaseType)
+			{
+				bool engineType = type.Assembly == typeof(Object).Assembly;
+				foreach (FieldInfo field in type.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					if (!engineType && !IsSerialized(field)) continue;
+					field.SetValue(target, CopyValue(field.GetValue(source), map, engineType));
+				}
+			}
+		}
+
+		static bool IsSerialized(FieldInfo field)
+		{
+			if (field.IsInitOnly || field.IsNotSerialized) return false;
+			if (typeof(Delegate).IsAssignableFrom(field.FieldType)) return false;
+			return field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+		}
+
+		static object CopyValue(object value, Dictionary<Object, Object> map, bool shallow)
+		{
+			if (value == null) return null;
+			if (value is Object obj) return map.TryGetValue(obj, out Object mapped) ? mapped : obj;
+			Type type = value.GetType();
+			if (type.IsPrimitive || type.IsEnum || value is string || type.IsValueType) return value;
+			if (value is Array array)
+			{
+				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
+				for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map, shallow), i);
+				return copy;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				var list = (IList)Activator.CreateInstance(type);
+				foreach (object item in (IList)value) list.Add(CopyValue(item, map, shallow));
+				return list;
+			}
+			if (!shallow && type.IsSerializable && !(value is Delegate) && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				object copy = Activator.CreateInstance(type);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				{
+					foreach (FieldInfo field in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					{
+						if (IsSerialized(field)) field.SetValue(copy, CopyValue(field.GetValue(value), map, false));
+					}
+				}
+				return copy;
+			}
+			return value;
+		}
+	}
+
+	[Flags]
+	public enum HideFlags
+	{
+		None = 0,
+		HideInHierarchy = 1,
+		HideInInspector = 2,
+		DontSaveInEditor = 4,
+		NotEditable = 8,
+		DontSaveInBuild = 16,
+		DontUnloadUnusedAsset = 32,
+		DontSave = 52,
+		HideAndDontSave = 61
+	}
+}

@@ -1,0 +1,61 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class StartTests
+{
+    // J3: the Shared scene loaded alone loads the first room, showing the loading screen.
+    [Fact]
+    public void SharedAloneBootsIntoTheFirstRoom()
+    {
+        Host.Reset();
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("Shared");
+        Host.Step(Scenes.Frame);
+        var loading = Object.FindObjectOfType<LoadingScreen>();
+        var bar = loading.GetComponentInChildren<Slider>();
+        Assert.True(loading.gameObject.activeSelf);
+
+        Assert.True(Scenes.StepUntil(() => !loading.gameObject.activeSelf));
+        Assert.True(bar.value >= 0.9f);
+        Assert.Equal(Scenes.FirstRoom, SceneManager.GetActiveScene().name);
+        Assert.Equal(2, SceneManager.sceneCount);
+        var spawn = Object.FindObjectsOfType<PlayerSpawnPoint>().Single(s => s.Name == PlayerSpawnPoint.defaultName);
+        Assert.Equal(spawn.transform.position, Object.FindObjectOfType<Player>().transform.position);
+    }
+
+    // J43: the debug console shows, runs commands, recalls history and hides.
+    [Fact]
+    public void DebugConsoleRunsTypedCommands()
+    {
+        Scenes.Boot();
+        Press(KeyCode.BackQuote);
+        Assert.Contains("Type help for info on usage.", Host.GuiLabels);
+
+        Host.TypeText("WhereAmI");
+        Host.Step(Scenes.Frame);
+        Press(KeyCode.Return);
+        Assert.Contains("Currently active scene: A2R1", Host.GuiLabels);
+
+        Host.TypeText("Fly");
+        Host.Step(Scenes.Frame);
+        Press(KeyCode.Return);
+        Press(KeyCode.UpArrow);
+        Press(KeyCode.Return);
+        Assert.Equal(2, Host.GuiLabels.Count(l => l == "Error: no command found matching name 'Fly'"));
+
+        Press(KeyCode.Escape);
+        Assert.Empty(Host.GuiLabels);
+        Assert.False(InputManager.Instance.ModalUIOpen);
+    }
+
+    static void Press(KeyCode key)
+    {
+        Host.SetKey(key, true);
+        Host.Step(Scenes.Frame);
+        Host.SetKey(key, false);
+        Host.Step(Scenes.Frame);
+    }
+}
