@@ -1,22 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-/// <summary>
-/// The start: plays the engine's part. Registers the game's scenes, loads the first one, then reads the
-/// player's input as lines on standard input, one frame being 1/30 s:
-///   key &lt;KeyCode&gt; [frames]        hold a key for N frames (default 1), then release it
-///   mouse &lt;button&gt; [frames]       hold a mouse button (0 left, 1 right, 2 middle)
-///   button &lt;name&gt; [frames]        hold a virtual button (e.g. Submit)
-///   axis &lt;name&gt; &lt;value&gt; [frames]  hold an axis at the value, then back to 0
-///   aim &lt;x&gt; &lt;y&gt;                   set the mouse position in screen pixels
-///   type &lt;text&gt;                  type text into the focused text field (the console), one frame
-///   wait &lt;frames&gt;                step frames
-///   # ...                        a comment
-/// After each line it prints "[state] scene=... player=(x, y, z) hp=hp/max". The game's log goes to
-/// standard output too. At the end of input (or when the game quits) it stops.
-/// </summary>
+// The start: plays the engine's part. Registers the game's scenes, loads the first one, then reads the
+// player's input as lines on standard input, one frame being 1/30 s:
+//   key <KeyCode> [frames]        hold a key for N frames (default 1), then release it (one more frame)
+//   mouse <button> [frames]       hold a mouse button (0 left, 1 right, 2 middle)
+//   button <name> [frames]        hold a virtual button (e.g. Submit)
+//   axis <name> <value> [frames]  hold an axis at the value, then back to 0
+//   aim <x> <y>                   set the mouse position in screen pixels
+//   type <text>                   type text into the focused text field (the console), one frame
+//   wait <frames>                 step frames
+//   # ...                         a comment
+// After each line it prints "[state] scene=... player=(x, y, z) hp=hp/max", and "[gui] ..." for each label
+// the game's GUI (the debug console) newly shows. The game's log goes to standard output too.
+// At the end of input (or when the game quits) it stops.
 public static class Program
 {
     public static void Main()
@@ -68,14 +68,22 @@ public static class Program
                     continue;
             }
             Console.WriteLine("[state] " + State());
+            for (int i = shown.Count == 0 || Host.GuiLabels.Count < shown.Count || Host.GuiLabels[0] != shown[0] ? 0 : shown.Count; i < Host.GuiLabels.Count; i++)
+            {
+                Console.WriteLine("[gui] " + Host.GuiLabels[i]);
+            }
+            shown = new List<string>(Host.GuiLabels);
         }
     }
+
+    static List<string> shown = new List<string>();
 
     static void Hold(Action press, Action release, int frames)
     {
         press();
         Host.Step(Scenes.Frame, frames);
         release();
+        Host.Step(Scenes.Frame);
     }
 
     static string State()

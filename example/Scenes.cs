@@ -53,7 +53,9 @@ public static class Scenes
         var canvas = Obj("Opening Canvas");
         Child(canvas, "Renveto Logo").AddComponent<Image>().color = new Color(1, 1, 1, 0);
         Child(canvas, "Game Logo").AddComponent<Image>().color = new Color(1, 1, 1, 0);
-        Child(canvas, "Text").AddComponent<Text>().color = new Color(1, 1, 1, 0);
+        var question = Child(canvas, "Text").AddComponent<Text>();
+        question.text = "Do you want to keep dreaming?";
+        question.color = new Color(1, 1, 1, 0);
         var buttons = Child(canvas, "Buttons");
         buttons.AddComponent<CanvasGroup>().alpha = 0;
         var yes = Child(buttons, "Yes Button").AddComponent<Button>();

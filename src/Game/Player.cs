@@ -43,7 +43,7 @@ public class Player : MonoBehaviour, IAttacker {
 	private float dashDuration = 0.35f;
 	[Tooltip("The force pushing the player along the dash every frame.")]
 	[SerializeField]
-	private float dashVelocity = 1000.0f;
+	private float dashVelocity = 2500.0f;
 	[Tooltip("How far away a target of the aim assist can be.")]
 	[SerializeField]
 	private float maxDashDistance = 8.0f;

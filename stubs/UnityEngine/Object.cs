@@ -198,17 +198,18 @@ namespace UnityEngine
 		static readonly Type[] engineBases = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
 
 		// The game's scripts: Unity copies serialized fields (public or [SerializeField]). The engine's own
-		// components (this assembly): their whole state.
+		// components (this assembly): their whole state, with their own collections and helper objects copied.
 		static void CopyFields(Component source, Component target, Dictionary<Object, Object> map)
 		{
 			if (source is Behaviour sb) ((Behaviour)target).enabledValue = sb.enabledValue;
+			var copies = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			for (Type type = source.GetType(); type != null && Array.IndexOf(engineBases, type) < 0; type = type.BaseType)
 			{
 				bool engineType = type.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo field in type.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
 					if (!engineType && !IsSerialized(field)) continue;
-					field.SetValue(target, CopyValue(field.GetValue(source), map, engineType));
+					field.SetValue(target, CopyValue(field.GetValue(source), map, copies, engineType));
 				}
 			}
 		}
@@ -220,32 +221,61 @@ namespace UnityEngine
 			return field.IsPublic || field.IsDefined(typeof(SerializeField), false);
 		}
 
-		static object CopyValue(object value, Dictionary<Object, Object> map, bool shallow)
+		static object CopyValue(object value, Dictionary<Object, Object> map, Dictionary<object, object> copies, bool engineState)
 		{
 			if (value == null) return null;
 			if (value is Object obj) return map.TryGetValue(obj, out Object mapped) ? mapped : obj;
 			Type type = value.GetType();
-			if (type.IsPrimitive || type.IsEnum || value is string || type.IsValueType) return value;
+			if (type.IsValueType || value is string || value is Delegate || value is Type) return value;
+			if (copies.TryGetValue(value, out object done)) return done;
+
 			if (value is Array array)
 			{
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
-				for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map, shallow), i);
+				copies[value] = copy;
+				for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map, copies, engineState), i);
 				return copy;
 			}
-			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-			{
-				var list = (IList)Activator.CreateInstance(type);
-				foreach (object item in (IList)value) list.Add(CopyValue(item, map, shallow));
-				return list;
-			}
-			if (!shallow && type.IsSerializable && !(value is Delegate) && type.GetConstructor(Type.EmptyTypes) != null)
+			if (type.IsGenericType && type.Namespace == "System.Collections.Generic" && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object copy = Activator.CreateInstance(type);
+				copies[value] = copy;
+				if (value is IDictionary dictionary)
+				{
+					foreach (DictionaryEntry entry in dictionary)
+					{
+						((IDictionary)copy)[CopyValue(entry.Key, map, copies, engineState)] = CopyValue(entry.Value, map, copies, engineState);
+					}
+					return copy;
+				}
+				MethodInfo add = type.GetMethod("Add", new[] { type.GetGenericArguments()[0] });
+				if (add == null) return value;
+				foreach (object item in (IEnumerable)value) add.Invoke(copy, new[] { CopyValue(item, map, copies, engineState) });
+				return copy;
+			}
+			if (engineState && type.Assembly == typeof(Object).Assembly)
+			{
+				// A helper object of an engine component (e.g. an animation state): copied field by field.
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+				copies[value] = copy;
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 				{
 					foreach (FieldInfo field in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					{
-						if (IsSerialized(field)) field.SetValue(copy, CopyValue(field.GetValue(value), map, false));
+						field.SetValue(copy, CopyValue(field.GetValue(value), map, copies, true));
+					}
+				}
+				return copy;
+			}
+			if (!engineState && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				object copy = Activator.CreateInstance(type);
+				copies[value] = copy;
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				{
+					foreach (FieldInfo field in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					{
+						if (IsSerialized(field)) field.SetValue(copy, CopyValue(field.GetValue(value), map, copies, false));
 					}
 				}
 				return copy;

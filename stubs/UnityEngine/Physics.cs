@@ -578,12 +578,13 @@ namespace UnityEngine
 			List<Collider> colliders = LiveColliders(AllLayers, false);
 			var current = new Dictionary<(int, int), Contact>();
 			var shapes = colliders.Select(c => c.WorldShape()).ToList();
+			var bodies = colliders.Select(c => c.attachedRigidbody).ToList();
 			for (int i = 0; i < colliders.Count; i++)
 			{
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					Rigidbody ra = bodies[i], rb = bodies[j];
 					if (ra == null && rb == null) continue;
 					if (ra != null && ReferenceEquals(ra, rb)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
