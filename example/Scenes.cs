@@ -148,7 +148,9 @@ public static class Scenes
         var player = Obj("Player");
         player.tag = "Player";
         player.layer = LayerMask.NameToLayer("player");
-        player.AddComponent<Rigidbody>();
+        var body = player.AddComponent<Rigidbody>();
+        body.mass = 10;
+        body.drag = 5;
         player.AddComponent<Animator>();
         var capsule = player.AddComponent<CapsuleCollider>();
         capsule.center = new Vector3(0, 1, 0);
@@ -184,7 +186,9 @@ public static class Scenes
         var canvas = Obj("Canvas");
 
         var hp = Child(canvas, "Player HP");
-        var hpSlider = Child(hp, "HP Slider").AddComponent<Slider>();
+        var hpSliderObject = Child(hp, "HP Slider");
+        hpSliderObject.AddComponent<RectTransform>();
+        var hpSlider = hpSliderObject.AddComponent<Slider>();
         Child(hpSlider.gameObject, "Fill").AddComponent<Image>();
         var hpUI = hp.AddComponent<PlayerHitPointsUI>();
         Host.SetField(hpUI, "greenYellowColorThreshold", 0.5f);
