@@ -55,7 +55,7 @@ public class HitSwitchPuzzle : Trigger
 
 	void Reset()
 	{
-		foreach (AbstractSwitch s in activatedSwitches)
+		foreach (AbstractSwitch s in activatedSwitches.ToList())
 			s.Deactivate();
 
 		activatedSwitches.Clear();
