@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class SceneFlowTests
+{
+    // J1: logos fade in and out, the question and buttons fade in, input picks and clicks a button,
+    // the reply shows, everything fades out with the music, then Shared (and the first room) loads.
+    [Fact]
+    public void OpeningAsksThenLoadsTheGame()
+    {
+        Host.Reset();
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("Opening");
+        Host.Step(Scenes.Frame);
+        var opening = UnityEngine.Object.FindObjectOfType<OpeningController>();
+        Func<string, Graphic> ui = name => opening.GetComponentsInChildren<Graphic>().Single(g => g.name == name);
+        var buttons = opening.GetComponentsInChildren<Button>();
+        var music = UnityEngine.Object.FindObjectOfType<SceneAudioController>().MusicAudioSource;
+        Assert.Equal("Opening Theme", music.clip.name);
+        foreach (var logo in new[] { "Renveto Logo", "Game Logo" })
+        {
+            Assert.True(Scenes.StepUntil(() => ui(logo).color.a == 1));
+            Assert.True(Scenes.StepUntil(() => ui(logo).color.a == 0));
+        }
+        Assert.True(Scenes.StepUntil(() => buttons.All(b => b.interactable)));
+        Assert.Equal(1, ui("Text").color.a);
+        Assert.Equal(1, opening.GetComponentInChildren<CanvasGroup>().alpha);
+
+        Host.SetAxis("Horizontal", 1);
+        Host.Step(Scenes.Frame);
+        Assert.Equal("No Button", EventSystem.current.currentSelectedGameObject.name);
+        Host.SetAxis("Horizontal", -1);
+        Host.Step(Scenes.Frame);
+        Host.SetAxis("Horizontal", 0);
+        Host.SetButton("Submit", true);
+        Host.Step(Scenes.Frame);
+        Host.SetButton("Submit", false);
+        Assert.DoesNotContain(buttons, b => b.interactable);
+
+        Assert.True(Scenes.StepUntil(() => ((Text)ui("Text")).text == "Good. Dreams are simpler, anyways."));
+        Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.FirstRoom));
+        Assert.Equal(0, music.volume);
+    }
+
+    // J2: Play disables its button and loads Shared (which boots the first room); Exit quits.
+    [Fact]
+    public void MainMenuPlaysAndExits()
+    {
+        Host.Reset();
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("MainMenu");
+        Host.Step(Scenes.Frame);
+        var menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
+        var play = menu.GetComponentInChildren<Button>();
+        menu.ExitClicked();
+        Assert.True(Host.QuitRequested);
+        menu.PlayClicked();
+        Assert.False(play.interactable);
+        Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.FirstRoom));
+    }
+
+    // J4: a doorway, a SwitchSceneTrigger and the console's LoadScene switch rooms behind a camera fade;
+    // an unknown spawn point logs an error and keeps the player where he was.
+    [Fact]
+    public void RoomSwitchFadesAndWarps()
+    {
+        SwitchSceneTrigger back = null;
+        Scenes.Boot(null, () =>
+        {
+            back = Scenes.Obj("Back").AddComponent<SwitchSceneTrigger>();
+            Host.SetField(back, "sceneName", Scenes.FirstRoom);
+            Host.SetField(back, "spawnPointName", "Nowhere");
+        });
+        Host.Step(Scenes.Frame);
+        var player = UnityEngine.Object.FindObjectOfType<Player>().transform;
+        var fade = UnityEngine.Object.FindObjectOfType<CameraFade>();
+        SceneChangedEventArgs changed = null;
+        UnityEngine.Object.FindObjectOfType<SwitchSceneOnCollision>().SplitSceneManager.SceneChanged += (s, e) => changed = (SceneChangedEventArgs)e;
+
+        player.position = new Vector3(0, 0, 10);
+        Host.Step(Scenes.Frame, 3);
+        Assert.True(fade.enabled && fade.fadeAmount > 0);
+        Assert.Equal(Scenes.FirstRoom, SceneManager.GetActiveScene().name);
+        Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.SecondRoom));
+        Assert.Equal(1, fade.fadeAmount);
+        Assert.True(Scenes.StepUntil(() => !fade.enabled));
+        Assert.False(SceneManager.GetSceneByName(Scenes.FirstRoom).IsValid());
+        Assert.Equal(new Vector3(0, 0, -6), player.position);
+        Assert.Equal((Scenes.FirstRoom, Scenes.SecondRoom), (changed.OldSceneName, changed.NewSceneName));
+
+        player.position = new Vector3(3, 0, 0);
+        back.Activate(null);
+        Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.FirstRoom && !fade.enabled));
+        Assert.Contains(Host.Log, l => l.Contains("No player spawn point configured with name \"Nowhere\""));
+        Assert.Equal(new Vector3(3, 0, 0), player.position);
+
+        Press(KeyCode.BackQuote);
+        Host.TypeText("LoadScene " + Scenes.SecondRoom);
+        Host.Step(Scenes.Frame);
+        Press(KeyCode.Return);
+        Press(KeyCode.Escape);
+        Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.SecondRoom && !fade.enabled));
+        Assert.Equal(Vector3.zero, player.position);
+    }
+
+    static void Press(KeyCode key)
+    {
+        Host.SetKey(key, true);
+        Host.Step(Scenes.Frame);
+        Host.SetKey(key, false);
+        Host.Step(Scenes.Frame);
+    }
+}
