@@ -81,6 +81,41 @@ public static class Scenes
         menu.AddComponent<MainMenu>();
     }
 
+    /// <summary>The closing credits (not in the build list: a run registers it), three credits, the notice second.</summary>
+    public static void Closing()
+    {
+        AddManagers();
+        var canvas = Obj("Closing Canvas");
+        Child(canvas, "Game Logo").AddComponent<Image>().color = new Color(1, 1, 1, 0);
+        foreach (var line in new[] { "Member Name", "Member Position", "Member Email", "Member Social Media" })
+        {
+            Child(canvas, line).AddComponent<Text>().color = new Color(1, 1, 1, 0);
+        }
+        var notice = Child(canvas, "Open Source Credits");
+        Child(notice, "Notice").AddComponent<Text>().text = "Uses RSG.Promise (MIT)";
+        notice.SetActive(false);
+        var closing = canvas.AddComponent<ClosingController>();
+        var contentType = typeof(ClosingController).GetNestedType("CreditContent", System.Reflection.BindingFlags.NonPublic);
+        var credits = new System.Collections.Generic.List<object>();
+        foreach (var member in new[] { "Ann", "Bob", "Cy" })
+        {
+            var content = Activator.CreateInstance(contentType);
+            Host.SetField(content, "name", member);
+            Host.SetField(content, "position", "Developer");
+            credits.Add(content);
+        }
+        Host.SetField(closing, "creditInformation", credits);
+        Host.SetField(closing, "openSourceCredits", notice.transform);
+        Host.SetField(closing, "openSourceNoticePosition", 1);
+        closing.fadeInClip = new AudioClip("Closing Theme");
+        // Shorter than the game's fades and waits, so that a run takes seconds.
+        foreach (var field in new[] { "imageFadeOutDuration", "textFadeOutDuration", "logoShowDuration", "creditShowDuration", "firstCreditWaitTime" })
+        {
+            Host.SetField(closing, field, 0.5f);
+        }
+        Host.SetField(closing, "fadeOutSpeed", 1f);
+    }
+
     public static void Shared()
     {
         var player = AddPlayer();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -106,6 +107,52 @@ public class SceneFlowTests
         Press(KeyCode.Escape);
         Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.SecondRoom && !fade.enabled));
         Assert.Equal(Vector3.zero, player.position);
+    }
+
+    // J6: the game logo, each credit in turn with the open-source notice second, the music fades, then quit.
+    [Fact]
+    public void ClosingShowsCreditsThenQuits()
+    {
+        Host.Reset();
+        Host.RegisterScene("Closing", 5, Scenes.Closing);
+        SceneManager.LoadScene("Closing");
+        Host.Step(Scenes.Frame);
+        var closing = UnityEngine.Object.FindObjectOfType<ClosingController>();
+        Func<string, Graphic> ui = name => closing.GetComponentsInChildren<Graphic>().Single(g => g.name == name);
+        var music = UnityEngine.Object.FindObjectOfType<SceneAudioController>().MusicAudioSource;
+        Assert.Equal("Closing Theme", music.clip.name);
+        var shown = new List<string>();
+        float loudest = 0;
+        Action see = () =>
+        {
+            loudest = Math.Max(loudest, music.volume);
+            var now = ui("Game Logo").color.a == 1 ? "logo" : ui("Notice").color.a == 1 ? "notice"
+                : ui("Member Name").color.a == 1 ? ((Text)ui("Member Name")).text : null;
+            if (now != null && now != shown.LastOrDefault()) shown.Add(now);
+        };
+        Assert.True(Scenes.StepUntil(() => { see(); return Host.QuitRequested; }, 1000));
+        Assert.Equal(new[] { "logo", "Ann", "notice", "Bob", "Cy" }, shown);
+        Assert.Equal((0.5f, 0f), (loudest, music.volume));
+    }
+
+    // J7: LoadSceneTrigger loads its scene, EndGameTrigger the end scene, each in place of every scene.
+    [Fact]
+    public void LoadSceneAndEndGameTriggersLoadTheirScene()
+    {
+        foreach (var (type, scene) in new[] { (typeof(LoadSceneTrigger), "MainMenu"), (typeof(EndGameTrigger), "PrototypeEndScene") })
+        {
+            Trigger trigger = null;
+            Scenes.Boot(() =>
+            {
+                trigger = (Trigger)Scenes.Obj("Exit").AddComponent(type);
+                if (trigger is LoadSceneTrigger) Host.SetField(trigger, "sceneToLoad", "MainMenu");
+            });
+            Host.RegisterScene("PrototypeEndScene", 5, Scenes.Closing);
+            trigger.Activate(null);
+            Host.Step(Scenes.Frame);
+            Assert.Equal(scene, SceneManager.GetActiveScene().name);
+            Assert.Equal(1, SceneManager.sceneCount);
+        }
     }
 
     static void Press(KeyCode key)
