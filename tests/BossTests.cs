@@ -48,7 +48,6 @@ public class BossTests
         {
             CombatTests.SwarmerPrefab();
             queen = Boss<NewQueen>("New Queen", new Vector3(0, 0, 2.9f), 12, 3);
-            queen.transform.rotation = Quaternion.LookRotation(Vector3.back);
             queen.gameObject.AddComponent<NavMeshAgent>().speed = 40;
             queen.gameObject.AddComponent<AudioSource>();
             ray = Scenes.Child(queen.gameObject, "Ray Of Static", Vector3.up).AddComponent<RayOfStatic>();
@@ -62,8 +61,8 @@ public class BossTests
         var player = Object.FindObjectOfType<Player>();
         Host.SetField(player, "hitsLeftBeforeNegativeCondition", 99);
         var animator = queen.GetComponent<Animator>();
-        var bar = Object.FindObjectOfType<BossHitPointsUI>().GetComponentInChildren<UnityEngine.UI.Slider>();
-        var fill = bar.GetComponentsInChildren<UnityEngine.UI.Image>().Single(i => i.name == "Fill");
+        var fill = BossBarFill();
+        var bar = fill.GetComponentInParent<UnityEngine.UI.Slider>();
 
         StrongAttack(queen.transform.position);
         Assert.True(fill.enabled);
@@ -85,7 +84,7 @@ public class BossTests
         Assert.Equal(4, swarmers.Length);
         Host.Step(Scenes.Frame, 30);
         Assert.NotEqual(back.transform.position, queen.transform.position);
-        foreach (var swarmer in swarmers) swarmer.DealDamage(100, player);
+        Kill<Swarmer>(player);
         Assert.True(Scenes.StepUntil(() => queen.transform.position == back.transform.position, 30));
 
         queen.DealDamage(100, player);
@@ -95,10 +94,72 @@ public class BossTests
         Assert.False(fill.enabled);
     }
 
-    /// <summary>A boss in the room, with the parts every enemy has.</summary>
+    // J26: the effigy shows its HP bar, summons swarmers and jump-slams the player; a slam that misses
+    // stuns it; hurt down to low health it summons more swarmers; then it dies.
+    [Fact]
+    public void EffigyOfSinFightsThroughItsPhases()
+    {
+        EffigyOfSin effigy = null;
+        Scenes.Boot(() =>
+        {
+            CombatTests.SwarmerPrefab();
+            effigy = Boss<EffigyOfSin>("Effigy of Sin", new Vector3(0, 0, 10), 1000, 5);
+            effigy.gameObject.AddComponent<NavMeshObstacle>();
+            for (int i = 0; i < 3; i++) effigy.gameObject.AddComponent<AudioSource>();
+            effigy.hurtSounds = new[] { new AudioClip("hurt") };
+            effigy.deathSound = new AudioClip("death");
+            Host.SetField(effigy, "jumpElevationCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));
+            Host.SetField(effigy, "jumpMovementCurve", AnimationCurve.Linear(0, 0, 1, 1));
+            Scenes.Obj("Effigy Jump Target", new Vector3(0, 0, 20));
+        });
+        var player = Object.FindObjectOfType<Player>();
+        var animator = effigy.GetComponent<Animator>();
+        var fill = BossBarFill();
+        System.Func<int> swarmers = () => Object.FindObjectsOfType<Swarmer>().Count(s => !s.IsDead());
+        Host.Step(Scenes.Frame);
+        Assert.True(fill.enabled);
+
+        // Leaps at the player (and summons swarmers before or after); the player runs from the landing spot.
+        Assert.True(Scenes.StepUntil(() => animator.WasTriggered("Leap"), 60));
+        Kill<Swarmer>(player);
+        Host.SetAxis("Horizontal", 1);
+        Assert.True(Scenes.StepUntil(() => animator.WasTriggered("Slam"), 60));
+        float slamTime = Time.time;
+        Assert.True(Vector3.Distance(new Vector3(0, 1, 0), effigy.transform.position) < 0.5f);
+        // The slam misses: stunned for two seconds before it summons.
+        Assert.True(Scenes.StepUntil(() => swarmers() == 4, 150));
+        Assert.True(Time.time - slamTime > 3);
+        Host.SetAxis("Horizontal", 0);
+        Assert.Equal(100, player.HitPoints);
+
+        effigy.DealDamage(45, player);
+        Assert.True(animator.WasTriggered("Hurt"));
+        Kill<Swarmer>(player);
+        Assert.True(Scenes.StepUntil(() => swarmers() == 8, 120));
+
+        effigy.DealDamage(10, player);
+        Host.Step(Scenes.Frame);
+        Assert.True(animator.WasTriggered("Dead"));
+        Assert.True(effigy.CompareTag("Dead"));
+        Assert.False(fill.enabled);
+        Assert.Equal("death", effigy.GetComponent<AudioSource>().clip.name);
+    }
+
+    static void Kill<T>(Player player) where T : Enemy
+    {
+        foreach (var enemy in Object.FindObjectsOfType<T>()) enemy.DealDamage(100, player);
+    }
+
+    static UnityEngine.UI.Image BossBarFill()
+    {
+        return Object.FindObjectOfType<BossHitPointsUI>().GetComponentsInChildren<UnityEngine.UI.Image>().Single(i => i.name == "Fill");
+    }
+
+    /// <summary>A boss in the room facing the player, with the parts every enemy has.</summary>
     static T Boss<T>(string name, Vector3 position, float mass = 1000, float drag = 0) where T : Enemy
     {
         var boss = Scenes.Obj(name, position);
+        boss.transform.rotation = Quaternion.LookRotation(Vector3.back);
         var body = boss.AddComponent<Rigidbody>();
         body.mass = mass;
         body.drag = drag;

@@ -35,10 +35,7 @@ public class CombatTests
         Assert.True(Scenes.StepUntil(() => closed.activeSelf, 30));
         Host.SetAxis("Vertical", 0);
         Host.Step(Scenes.Frame);
-        var second = Object.FindObjectsOfType<Swarmer>().Single(s => s.transform.position.x < 0);
-        Assert.Equal(new Vector3(-15, 0, 15), second.transform.position);
-
-        second.DealDamage(100, player);
+        Object.FindObjectsOfType<Swarmer>().Single(s => s.transform.position == new Vector3(-15, 0, 15)).DealDamage(100, player);
         Assert.True(Scenes.StepUntil(() => Object.FindObjectsOfType<Swarmer>().Count(s => !s.IsDead()) == 2, 30));
         foreach (var swarmer in Object.FindObjectsOfType<Swarmer>()) swarmer.DealDamage(100, player);
         Assert.True(Scenes.StepUntil(() => Object.FindObjectsOfType<Enemy>().Length == 0, 60));
