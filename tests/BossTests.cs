@@ -1,0 +1,191 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BossTests
+{
+    // J24: each blow raises guilt and shows the decals whose threshold it reached; below half health the
+    // low-health phase; at no health the queen falls and dies a second later.
+    [Fact]
+    public void QueenBeeTakesBlowsWithGuilt()
+    {
+        QueenBee queen = null;
+        Renderer lowDecal = null, highDecal = null;
+        Scenes.Boot(() =>
+        {
+            queen = Boss<QueenBee>("Queen Bee", new Vector3(0, 0, 2));
+            Host.SetField(queen, "startingHealth", 100f);
+            lowDecal = Decal(10);
+            highDecal = Decal(20);
+        });
+        var animator = queen.GetComponent<Animator>();
+
+        StrongAttack(queen.transform.position);
+        Assert.Equal(50, queen.Health);
+        Assert.True(animator.GetBool("Hit"));
+        Assert.True(lowDecal.enabled);
+        Assert.False(highDecal.enabled);
+        Assert.False(animator.GetBool("Low Health"));
+
+        StrongAttack(queen.transform.position);
+        Assert.True(animator.GetBool("Low Health"));
+        Assert.True(animator.GetBool("Dead"));
+        Assert.True(highDecal.enabled);
+        Host.Step(Scenes.Frame, 20);
+        Assert.NotEqual("Dead", queen.tag);
+        Assert.True(Scenes.StepUntil(() => queen.CompareTag("Dead"), 20));
+    }
+
+    // J25: the new queen shows her HP bar, dodges a strong attack, dash attacks, strong attacks, fires her ray
+    // of static; hit, she fades away summoning swarmers and drops back once they are dead; then she dies.
+    [Fact]
+    public void NewQueenFightsThroughHerPhases()
+    {
+        NewQueen queen = null;
+        RayOfStatic ray = null;
+        GameObject safe = null, back = null;
+        Scenes.Boot(() =>
+        {
+            CombatTests.SwarmerPrefab();
+            queen = Boss<NewQueen>("New Queen", new Vector3(0, 0, 2.9f), 12, 3);
+            queen.gameObject.AddComponent<NavMeshAgent>().speed = 40;
+            queen.gameObject.AddComponent<AudioSource>();
+            ray = Scenes.Child(queen.gameObject, "Ray Of Static", Vector3.up).AddComponent<RayOfStatic>();
+            Scenes.Child(ray.gameObject, "Beam").AddComponent<MeshRenderer>();
+            Scenes.Child(queen.gameObject, "Teleport In").AddComponent<ParticleSystem>();
+            Scenes.Child(queen.gameObject, "Teleport Out").AddComponent<ParticleSystem>();
+            queen.hurtSounds = new[] { new AudioClip("hurt") };
+            Host.SetField(queen, "safePlatform", safe = Scenes.Obj("Safe Platform", new Vector3(0, 5, 30)));
+            Host.SetField(queen, "returnPlatform", back = Scenes.Obj("Return Platform", new Vector3(0, 0, 8)));
+        });
+        var player = Object.FindObjectOfType<Player>();
+        Host.SetField(player, "hitsLeftBeforeNegativeCondition", 99);
+        var animator = queen.GetComponent<Animator>();
+        var fill = BossBarFill();
+        var bar = fill.GetComponentInParent<UnityEngine.UI.Slider>();
+
+        StrongAttack(queen.transform.position);
+        Assert.True(fill.enabled);
+        Assert.Equal(50, bar.maxValue);
+        Assert.True(animator.WasTriggered("Dodge"));
+        Assert.Equal(50, queen.Health);
+        Assert.True(queen.transform.position.z > 4);
+
+        Assert.True(Scenes.StepUntil(() => player.HitPoints == 80, 60));
+        Assert.True(animator.WasTriggered("StartDash"));
+        Assert.True(Scenes.StepUntil(() => animator.WasTriggered("StrongAttack"), 30));
+        Assert.True(Scenes.StepUntil(() => ray.Visible, 60));
+        Assert.True(Scenes.StepUntil(() => player.HitPoints == 60, 5));
+
+        queen.DealDamage(10, player);
+        Assert.True(Scenes.StepUntil(() => queen.transform.position == safe.transform.position, 120));
+        Assert.Equal(40, bar.value);
+        var swarmers = Object.FindObjectsOfType<Swarmer>();
+        Assert.Equal(4, swarmers.Length);
+        Host.Step(Scenes.Frame, 30);
+        Assert.NotEqual(back.transform.position, queen.transform.position);
+        Kill<Swarmer>(player);
+        Assert.True(Scenes.StepUntil(() => queen.transform.position == back.transform.position, 30));
+
+        queen.DealDamage(100, player);
+        Host.Step(Scenes.Frame);
+        Assert.True(animator.WasTriggered("Dead"));
+        Assert.True(queen.CompareTag("Dead"));
+        Assert.False(fill.enabled);
+    }
+
+    // J26: the effigy shows its HP bar, summons swarmers and jump-slams the player; a slam that misses
+    // stuns it; hurt down to low health it summons more swarmers; then it dies.
+    [Fact]
+    public void EffigyOfSinFightsThroughItsPhases()
+    {
+        EffigyOfSin effigy = null;
+        Scenes.Boot(() =>
+        {
+            CombatTests.SwarmerPrefab();
+            effigy = Boss<EffigyOfSin>("Effigy of Sin", new Vector3(0, 0, 10), 1000, 5);
+            effigy.gameObject.AddComponent<NavMeshObstacle>();
+            for (int i = 0; i < 3; i++) effigy.gameObject.AddComponent<AudioSource>();
+            effigy.hurtSounds = new[] { new AudioClip("hurt") };
+            effigy.deathSound = new AudioClip("death");
+            Host.SetField(effigy, "jumpElevationCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));
+            Host.SetField(effigy, "jumpMovementCurve", AnimationCurve.Linear(0, 0, 1, 1));
+            Scenes.Obj("Effigy Jump Target", new Vector3(0, 0, 20));
+        });
+        var player = Object.FindObjectOfType<Player>();
+        var animator = effigy.GetComponent<Animator>();
+        var fill = BossBarFill();
+        System.Func<int> swarmers = () => Object.FindObjectsOfType<Swarmer>().Count(s => !s.IsDead());
+        Host.Step(Scenes.Frame);
+        Assert.True(fill.enabled);
+
+        // Leaps at the player (and summons swarmers before or after); the player runs from the landing spot.
+        Assert.True(Scenes.StepUntil(() => animator.WasTriggered("Leap"), 60));
+        Kill<Swarmer>(player);
+        Host.SetAxis("Horizontal", 1);
+        Assert.True(Scenes.StepUntil(() => animator.WasTriggered("Slam"), 60));
+        float slamTime = Time.time;
+        Assert.True(Vector3.Distance(new Vector3(0, 1, 0), effigy.transform.position) < 0.5f);
+        // The slam misses: stunned for two seconds before it summons.
+        Assert.True(Scenes.StepUntil(() => swarmers() == 4, 150));
+        Assert.True(Time.time - slamTime > 3);
+        Host.SetAxis("Horizontal", 0);
+        Assert.Equal(100, player.HitPoints);
+
+        effigy.DealDamage(45, player);
+        Assert.True(animator.WasTriggered("Hurt"));
+        Kill<Swarmer>(player);
+        Assert.True(Scenes.StepUntil(() => swarmers() == 8, 120));
+
+        effigy.DealDamage(10, player);
+        Host.Step(Scenes.Frame);
+        Assert.True(animator.WasTriggered("Dead"));
+        Assert.True(effigy.CompareTag("Dead"));
+        Assert.False(fill.enabled);
+        Assert.Equal("death", effigy.GetComponent<AudioSource>().clip.name);
+    }
+
+    static void Kill<T>(Player player) where T : Enemy
+    {
+        foreach (var enemy in Object.FindObjectsOfType<T>()) enemy.DealDamage(100, player);
+    }
+
+    static UnityEngine.UI.Image BossBarFill()
+    {
+        return Object.FindObjectOfType<BossHitPointsUI>().GetComponentsInChildren<UnityEngine.UI.Image>().Single(i => i.name == "Fill");
+    }
+
+    /// <summary>A boss in the room facing the player, with the parts every enemy has.</summary>
+    static T Boss<T>(string name, Vector3 position, float mass = 1000, float drag = 0) where T : Enemy
+    {
+        var boss = Scenes.Obj(name, position);
+        boss.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        var body = boss.AddComponent<Rigidbody>();
+        body.mass = mass;
+        body.drag = drag;
+        boss.AddComponent<Animator>();
+        boss.AddComponent<CapsuleCollider>().center = Vector3.up;
+        boss.AddComponent<HealthOrbDropper>();
+        var enemy = boss.AddComponent<T>();
+        CombatTests.Emitters(enemy);
+        return enemy;
+    }
+
+    static Renderer Decal(float threshold)
+    {
+        var decal = Scenes.Obj("Guilt Decal " + threshold);
+        var renderer = decal.AddComponent<MeshRenderer>();
+        Host.SetField(decal.AddComponent<GuiltDecal>(), "guiltThreshold", threshold);
+        return renderer;
+    }
+
+    /// <summary>The player's strong attack aimed with the mouse at a point, through its windup and swing.</summary>
+    static void StrongAttack(Vector3 target)
+    {
+        Host.MousePosition = Camera.main.WorldToScreenPoint(target);
+        Host.SetMouseButton(1, true);
+        Host.Step(Scenes.Frame);
+        Host.SetMouseButton(1, false);
+        Host.Step(Scenes.Frame, 20);
+    }
+}
