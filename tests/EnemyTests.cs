@@ -1,0 +1,152 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests
+{
+    /// <summary>An enemy as its prefab holds it: body, agent, animator, collider, two audio sources, a mesh,
+    /// hit sparks and death smoke, a health orb dropper with its orb prefab, sounds and the death material.</summary>
+    public static T AddEnemy<T>(GameObject go) where T : Enemy
+    {
+        var body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        body.drag = 5;
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<Animator>();
+        go.AddComponent<SphereCollider>();
+        go.AddComponent<AudioSource>();
+        go.AddComponent<AudioSource>();
+        Scenes.Child(go, "Mesh").AddComponent<MeshRenderer>();
+        var dropper = go.AddComponent<HealthOrbDropper>();
+        var orb = Resources.Load("Health Orb") as GameObject;
+        if (orb == null)
+        {
+            orb = Host.CreatePrefab("Health Orb", "Health Orb");
+            orb.AddComponent<HealthOrb>();
+        }
+        Host.SetField(dropper, "healthOrbPrefab", orb);
+        Host.SetField(dropper, "chanceToSpawn", 1f);
+        var enemy = go.AddComponent<T>();
+        Host.SetField(enemy, "hpOrbDropper", dropper);
+        Host.SetField(enemy, "hitSparksEmitter", Scenes.Child(go, "Hit Sparks").AddComponent<ParticleSystem>());
+        Host.SetField(enemy, "deathSmokeEmitter", Scenes.Child(go, "Death Smoke").AddComponent<ParticleSystem>());
+        var clips = new[] { new AudioClip(go.name + " sound") };
+        foreach (var field in new[] { "attackSounds", "deathSounds", "hitImpactSounds" }.Where(f => typeof(T).GetField(f) != null))
+        {
+            Host.SetField(enemy, field, clips);
+        }
+        enemy.enemyDeathMat = new Material(new Shader("Enemy Death"));
+        return enemy;
+    }
+
+    static Player Player => Object.FindObjectOfType<Player>();
+
+    // J21: the swarmer idles, pursues in range, winds up, charges into the player, freezes, dies.
+    [Fact]
+    public void SwarmerPursuesChargesAndDies()
+    {
+        Swarmer swarmer = null;
+        Scenes.Boot(() => swarmer = AddEnemy<Swarmer>(Scenes.Obj("Swarmer", new Vector3(0, 1, 9))));
+        var animator = swarmer.GetComponent<Animator>();
+        Host.Step(Scenes.Frame, 13);
+        Assert.Equal(new Vector3(0, 1, 9), swarmer.transform.position);
+
+        Player.transform.position = new Vector3(0, 0, 3);
+        Assert.True(Scenes.StepUntil(() => animator.GetBool("Hover"), 5));
+        Assert.True(Scenes.StepUntil(() => animator.GetBool("Attack"), 60));
+        Assert.InRange(Vector3.Distance(swarmer.transform.position, Player.transform.position), 2.5f, 3.6f);
+        Assert.True(Scenes.StepUntil(() => Player.HitPoints < Player.MaxHitPoints, 30));
+        Assert.Equal(Player.MaxHitPoints - 10, Player.HitPoints);
+        Assert.True(Scenes.StepUntil(() => !animator.GetBool("Attack"), 30));
+
+        Player.SetCinematicFlag(true);
+        Assert.True(Scenes.StepUntil(() => swarmer.Frozen, 30));
+        var frozenAt = swarmer.transform.position;
+        Host.Step(Scenes.Frame, 30);
+        Assert.Equal(frozenAt, swarmer.transform.position);
+        Player.SetCinematicFlag(false);
+
+        swarmer.DealDamage(50, Player);
+        Assert.True(Scenes.StepUntil(() => animator.GetBool("Dead"), 5));
+        Assert.False(swarmer.GetComponent<Collider>().enabled);
+        Assert.True(Scenes.StepUntil(() => swarmer == null, 120));
+    }
+
+    // J22: the sniper approaches into range, winds up (lens flare, light), its ray hits once a shot, follows up,
+    // flees when the player comes close, freezes, dies.
+    [Fact]
+    public void SniperKeepsItsRangeAndShoots()
+    {
+        Sniper sniper = null;
+        Scenes.Boot(() =>
+        {
+            sniper = AddEnemy<Sniper>(Scenes.Obj("Sniper", new Vector3(20, 0, 0)));
+            var ray = Scenes.Child(sniper.gameObject, "Ray of Static", new Vector3(0, 1, 0)).AddComponent<RayOfStatic>();
+            Scenes.Child(ray.gameObject, "Ray").AddComponent<MeshRenderer>();
+            Scenes.Child(sniper.gameObject, "SniperLensFlare").AddComponent<ParticleSystem>();
+            Scenes.Child(sniper.gameObject, "Lens Flare Light").AddComponent<Light>();
+        });
+        var ray = sniper.GetComponentInChildren<RayOfStatic>();
+        var flare = sniper.transform.Find("SniperLensFlare").GetComponent<ParticleSystem>();
+        var light = sniper.GetComponentInChildren<Light>();
+        var animator = sniper.GetComponent<Animator>();
+        float Distance() => Vector3.Distance(sniper.transform.position, Player.transform.position);
+
+        Assert.True(Scenes.StepUntil(() => animator.GetBool("Charge"), 60));
+        Assert.InRange(Distance(), 17f, 17.5f);
+        Player.transform.position = new Vector3(2, 0, 0);
+        Assert.True(Scenes.StepUntil(() => flare.isPlaying, 90));
+        Assert.True(Scenes.StepUntil(() => ray.Visible, 5));
+        Assert.InRange(light.intensity, 0.45f, 0.5f);
+        Host.Step(Scenes.Frame, 13);
+        Assert.Equal(Player.MaxHitPoints - 20, Player.HitPoints);
+        Assert.False(ray.Visible);
+        Assert.Equal(0, light.intensity);
+        Assert.True(Scenes.StepUntil(() => ray.Visible, 45));
+        Host.Step(Scenes.Frame, 13);
+        Assert.Equal(Player.MaxHitPoints - 40, Player.HitPoints);
+
+        Player.SetCinematicFlag(true);
+        Assert.True(Scenes.StepUntil(() => sniper.Frozen, 30));
+        Player.transform.position = sniper.transform.position - new Vector3(8, 0, 0);
+        var frozenAt = sniper.transform.position;
+        Host.Step(Scenes.Frame, 30);
+        Assert.Equal(frozenAt, sniper.transform.position);
+        Player.SetCinematicFlag(false);
+        Assert.True(Scenes.StepUntil(() => Distance() >= 12, 60));
+
+        sniper.DealDamage(50, Player);
+        Assert.True(Scenes.StepUntil(() => animator.GetBool("Dead"), 5));
+        Assert.True(Scenes.StepUntil(() => sniper == null, 100));
+    }
+
+    // J23: the honey slime waits out of range, hops toward the player in range, hits on contact, dies and despawns.
+    [Fact]
+    public void HoneySlimeHopsHitsAndDespawns()
+    {
+        HoneySlime slime = null;
+        Scenes.Boot(() =>
+        {
+            slime = AddEnemy<HoneySlime>(Scenes.Obj("Honey Slime", new Vector3(14, 0, 0)));
+            Host.SetField(slime, "hopAnimationCurve", AnimationCurve.Linear(0, 0, 1, 1));
+        });
+        var animator = slime.GetComponent<Animator>();
+        Host.Step(Scenes.Frame, 10);
+        Assert.Equal(new Vector3(14, 0, 0), slime.transform.position);
+
+        Player.transform.position = new Vector3(5, 0, 0);
+        Assert.True(Scenes.StepUntil(() => animator.GetBool("Bouncing"), 5));
+        Assert.True(Scenes.StepUntil(() => !animator.GetBool("Bouncing"), 15));
+        Assert.InRange(slime.transform.position.x, 12.9f, 13.1f);
+        Assert.True(Scenes.StepUntil(() => Player.HitPoints < Player.MaxHitPoints, 120));
+        Assert.Equal(Player.MaxHitPoints - 10, Player.HitPoints);
+        Assert.InRange(Vector3.Distance(slime.transform.position, Player.transform.position), 0f, 1f);
+
+        slime.DealDamage(50, Player);
+        Assert.True(Scenes.StepUntil(() => animator.GetBool("Dead"), 5));
+        Assert.False(slime.GetComponent<Collider>().enabled);
+        Host.Step(Scenes.Frame, 60);
+        Assert.NotNull(slime);
+        Assert.True(Scenes.StepUntil(() => slime == null, 60));
+    }
+}
