@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.Code.Triggers;
 using UnityEngine;
 using Xunit;
 
@@ -148,5 +149,99 @@ public class EnemyTests
         Host.Step(Scenes.Frame, 60);
         Assert.NotNull(slime);
         Assert.True(Scenes.StepUntil(() => slime == null, 60));
+    }
+
+    // J27: a hit damages, knocks back and sparks; the death tells the wave, freezes the screen briefly, tags the
+    // enemy "Dead", fires its death trigger, drops a health orb, turns it to the death material, adds guilt.
+    [Fact]
+    public void EnemyTakesHitsAndDies()
+    {
+        Swarmer enemy = null;
+        GameObject reward = null;
+        Scenes.Boot(() =>
+        {
+            enemy = AddEnemy<Swarmer>(Scenes.Obj("Swarmer", new Vector3(12, 1, 0)));
+            reward = Scenes.Obj("Reward");
+            reward.SetActive(false);
+            var trigger = Scenes.Obj("Reward Trigger").AddComponent<SetActiveTrigger>();
+            Host.SetField(trigger, "active", true);
+            Host.SetField(trigger, "objectToActivate", reward);
+            Host.SetField(enemy, "onDeathTrigger", trigger);
+        });
+        var wave = new CombatWave(new CombatWaveData(), null);
+        enemy.SetCombatWave(wave);
+
+        enemy.DealDamage(20, Player);
+        Host.Step(Scenes.Frame, 5);
+        Assert.Equal(30, enemy.Health);
+        Assert.True(enemy.transform.Find("Hit Sparks").GetComponent<ParticleSystem>().isPlaying);
+        Assert.True(enemy.transform.position.x > 13);
+
+        enemy.DealDamage(30, Player);
+        Host.Step(Scenes.Frame);
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal(1, wave.EnemiesDefeated);
+        Assert.Equal("Dead", enemy.tag);
+        Assert.True(enemy.transform.Find("Death Smoke").GetComponent<ParticleSystem>().isPlaying);
+        Assert.True(reward.activeSelf);
+        Assert.Single(Object.FindObjectsOfType<HealthOrb>());
+        Assert.Same(enemy.enemyDeathMat, enemy.GetComponentInChildren<MeshRenderer>().material);
+        Assert.Equal(1, enemy.GuiltController.Guilt);
+        Host.Step(Scenes.Frame, 2);
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    // J29: SpawnRandomly spawns its enemy no sooner than its interval; the dynamic spawner follows the player.
+    [Fact]
+    public void SpawnersSpawnAndFollow()
+    {
+        Scenes.Boot(() =>
+        {
+            var spawner = Scenes.Obj("Spawner", new Vector3(-15, 1, 0)).AddComponent<SpawnRandomly>();
+            spawner.enemyToSpawn = AddEnemy<Swarmer>(Host.CreatePrefab("swarmer", "Swarmer")).gameObject;
+            Host.SetField(spawner, "spawnInterval", 2f);
+        });
+        Random.InitState(7);
+        int Count() => Object.FindObjectsOfType<Swarmer>().Length;
+        Assert.True(Scenes.StepUntil(() => Count() == 1, 600));
+        Assert.Equal(new Vector3(-15, 1, 0), Object.FindObjectOfType<Swarmer>().transform.position);
+        Host.Step(Scenes.Frame, 55);
+        Assert.Equal(1, Count());
+        Assert.True(Scenes.StepUntil(() => Count() == 2, 600));
+
+        var follower = Object.FindObjectOfType<DynamicSpawnerController>().transform;
+        Player.transform.position = new Vector3(6, 0, 0);
+        Host.Step(Scenes.Frame, 30);
+        Assert.InRange(follower.position.x, 3, 4);
+        Assert.True(Scenes.StepUntil(() => follower.position == Player.transform.position, 40));
+        Player.GetComponent<Rigidbody>().velocity = new Vector3(0, -5, 0);
+        Player.transform.position = new Vector3(0, 0, -6);
+        Host.Step(Scenes.Frame);
+        Assert.Equal(new Vector3(6, 0, 0), follower.position);
+    }
+
+    // J30: the player steps on a switch whose KillAllEnemiesTrigger kills every enemy in the room.
+    [Fact]
+    public void KillAllEnemiesTriggerKillsEveryEnemy()
+    {
+        Scenes.Boot(() =>
+        {
+            AddEnemy<Swarmer>(Scenes.Obj("Swarmer", new Vector3(12, 1, 5)));
+            AddEnemy<Swarmer>(Scenes.Obj("Swarmer", new Vector3(-12, 1, 5)));
+            var slime = AddEnemy<HoneySlime>(Scenes.Obj("Honey Slime", new Vector3(0, 0, -16)));
+            Host.SetField(slime, "hopAnimationCurve", AnimationCurve.Linear(0, 0, 1, 1));
+            var plate = Scenes.Obj("Kill Plate", new Vector3(0, 0, -4));
+            plate.AddComponent<BoxCollider>().isTrigger = true;
+            Host.SetField(plate.AddComponent<CollisionEnterSwitch>(), "triggers", new Trigger[] { plate.AddComponent<KillAllEnemiesTrigger>() });
+        });
+        var enemies = Object.FindObjectsOfType<Enemy>();
+        Assert.Equal(3, enemies.Length);
+        Host.Step(Scenes.Frame, 10);
+        Assert.DoesNotContain(enemies, e => e.IsDead());
+
+        Player.transform.position = new Vector3(0, 0, -4);
+        Host.Step(Scenes.Frame, 3);
+        Assert.All(enemies, e => Assert.Equal("Dead", e.tag));
+        Assert.True(Scenes.StepUntil(() => Object.FindObjectsOfType<Enemy>().Length == 0, 120));
     }
 }
