@@ -50,6 +50,44 @@ public class PlayerTests
         Assert.Equal(0, sideways, 2);
     }
 
+    // J10: windup, aim assist to the target nearest the aim, a hit; a chained dash skips the windup and its kill
+    // counts in the combo; a dash that hits nothing stuns.
+    [Fact]
+    public void DashAttacksHitTheBestTargetOrStun()
+    {
+        Swarmer swarmer = null;
+        HitSwitch decoy = null;
+        Boot(() =>
+        {
+            swarmer = AddSwarmer(new Vector3(5, 0, 0));
+            decoy = AddHitSwitch(new Vector3(2.5f, 0, 1.5f));
+        });
+        Singleton<ComboController>.Instance.Reset();
+
+        Click(0, new Vector3(5, 0, 2.2f));
+        Assert.False(player.Dashing);
+        Assert.True(Scenes.StepUntil(() => player.Dashing, 10));
+        Assert.Same(swarmer.gameObject, player.DashTargetObject);
+        Assert.True(Scenes.StepUntil(() => swarmer.Health < 50, 15));
+        Assert.False(decoy.GetActive());
+        Steps(0.1f);
+
+        Click(0, swarmer.transform.position);
+        Host.Step(Scenes.Frame);
+        Assert.True(player.Dashing);
+        Assert.True(Scenes.StepUntil(() => swarmer.IsDead(), 15));
+        Steps(0.2f);
+        Assert.Equal(1, Singleton<ComboController>.Instance.EnemiesKilled);
+        Assert.False(player.PlayerStunned);
+
+        Steps(1);
+        Assert.Equal(0, Singleton<ComboController>.Instance.EnemiesKilled);
+        Click(0, player.transform.position + Vector3.back * 5);
+        Assert.True(Scenes.StepUntil(() => player.PlayerStunned, 30));
+        Steps(0.6f);
+        Assert.False(player.PlayerStunned);
+    }
+
     // Dodges (movement input given 0.5 s on): how far forward and how far to the right the player went.
     static (float, float) Dodge()
     {
@@ -74,6 +112,50 @@ public class PlayerTests
             player.TakeHit(Scenes.Obj("Attacker", player.transform.position + Vector3.right), damage);
             Steps(0.6f);
         }
+    }
+
+    // Clicks the mouse button with the mouse over the point (on the floor).
+    static void Click(int button, Vector3 point)
+    {
+        Host.MousePosition = cam.WorldToScreenPoint(point);
+        Host.SetMouseButton(button, true);
+        Host.Step(Scenes.Frame);
+        Host.SetMouseButton(button, false);
+    }
+
+    // A swarmer as a room holds it, made to stay where it is (it pursues no one).
+    static Swarmer AddSwarmer(Vector3 at)
+    {
+        var go = Scenes.Obj("Swarmer", at);
+        var body = go.AddComponent<Rigidbody>();
+        body.mass = 10;
+        body.drag = 5;
+        body.isKinematic = true;
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<Animator>();
+        go.AddComponent<SphereCollider>();
+        go.AddComponent<AudioSource>();
+        go.AddComponent<AudioSource>();
+        var swarmer = go.AddComponent<Swarmer>();
+        Host.SetField(swarmer, "hitSparksEmitter", Scenes.Child(go, "Sparks").AddComponent<ParticleSystem>());
+        Host.SetField(swarmer, "deathSmokeEmitter", Scenes.Child(go, "Smoke").AddComponent<ParticleSystem>());
+        foreach (var sounds in new[] { "attackSounds", "deathSounds", "hitImpactSounds" })
+        {
+            Host.SetField(swarmer, sounds, new[] { new AudioClip(sounds) });
+        }
+        Host.SetField(swarmer, "maxDistPursue", 0f);
+        return swarmer;
+    }
+
+    static HitSwitch AddHitSwitch(Vector3 at)
+    {
+        var go = Scenes.Obj("Hit Switch", at);
+        go.AddComponent<SphereCollider>();
+        go.AddComponent<Animator>();
+        go.AddComponent<AudioSource>();
+        var hitSwitch = go.AddComponent<HitSwitch>();
+        Host.SetField(hitSwitch, "triggers", new Trigger[0]);
+        return hitSwitch;
     }
 
     static void Press(KeyCode key)
