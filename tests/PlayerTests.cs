@@ -88,6 +88,29 @@ public class PlayerTests
         Assert.False(player.PlayerStunned);
     }
 
+    // J11: the swing hits each hittable in its cone once (a second hit would switch a HitSwitch back off);
+    // a swing that hits nothing ends in a microstun.
+    [Fact]
+    public void StrongAttackHitsTheConeOnceOrMicrostuns()
+    {
+        HitSwitch[] switches = null;
+        Boot(() => switches = new[] { new Vector3(2, 0, 1), new Vector3(2, 0, -1), new Vector3(-2, 0, 0) }.Select(AddHitSwitch).ToArray());
+
+        Click(1, new Vector3(3, 0, 0));
+        Assert.True(player.StrongAttacking);
+        Steps(0.3f);
+        Assert.False(switches[0].GetActive());
+        Steps(0.5f);
+        Assert.Equal(new[] { true, true, false }, switches.Select(s => s.GetActive()));
+        Assert.False(player.StrongAttacking || player.PlayerStunned);
+
+        player.transform.position = new Vector3(0, 0, -8);
+        Click(1, new Vector3(0, 0, -12));
+        Assert.True(Scenes.StepUntil(() => player.PlayerStunned, 30));
+        Steps(0.7f);
+        Assert.False(player.PlayerStunned);
+    }
+
     // Dodges (movement input given 0.5 s on): how far forward and how far to the right the player went.
     static (float, float) Dodge()
     {
