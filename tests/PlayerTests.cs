@@ -1,5 +1,7 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
 using Xunit;
 
 public class PlayerTests
@@ -109,6 +111,54 @@ public class PlayerTests
         Assert.True(Scenes.StepUntil(() => player.PlayerStunned, 30));
         Steps(0.7f);
         Assert.False(player.PlayerStunned);
+    }
+
+    // J12: hits knock back (harder with the attacker's force), lower the spotlight, and every third gives a negative
+    // condition (damaged cinematic: zoom, frozen enemies, no harm) shown in the UI; conditions and lost hit points
+    // drive the camera's condition effects. No third condition while both slots are full.
+    [Fact]
+    public void HitsGiveConditionsAndTheDamagedCinematic()
+    {
+        Swarmer swarmer = null;
+        Boot(() => swarmer = AddSwarmer(new Vector3(2, 0, 0)));
+        var spotlight = GameObject.Find("Spotlight").transform;
+        var ui = Object.FindObjectOfType<NegativeConditionsUIController>();
+        var slots = new[] { "First", "Second" }.Select(n => GameObject.Find(n + " Negative Condition").GetComponent<Image>()).ToArray();
+        var vignette = cam.GetComponent<VignetteAndChromaticAberration>();
+
+        player.TakeHit(swarmer.gameObject, 10, 5000);
+        player.TakeHit(swarmer.gameObject, 10);
+        Steps(0.6f);
+        Assert.Equal(90, player.HitPoints);
+        float pushed = -player.transform.position.x;
+        Assert.Equal(20 / 3f, spotlight.position.y, 2);
+        player.TakeHit(swarmer.gameObject, 10);
+        Steps(0.6f);
+        Assert.InRange(-player.transform.position.x - pushed, 0.1f, pushed * 0.7f);
+        Assert.Equal(10 / 3f, spotlight.position.y, 2);
+        Assert.Equal(ui.defaultSprite, slots[0].sprite);
+
+        player.TakeHit(swarmer.gameObject, 10);
+        Steps(3);
+        Assert.Equal(ui.brokenLegSprite, slots[0].sprite);
+        Assert.True(swarmer.Frozen);
+        Assert.InRange(cam.fieldOfView, 15, 20);
+        Assert.Equal(10, spotlight.position.y, 2);
+        player.TakeHit(swarmer.gameObject, 10);
+        Steps(5);
+        Assert.Equal(70, player.HitPoints);
+        Assert.False(swarmer.Frozen);
+        Assert.Equal(30, cam.fieldOfView);
+        Assert.Equal(0.4f, player.GetCreepinessValue(), 3);
+        Assert.InRange(vignette.intensity, 0.15f, 0.2f);
+
+        Hits(3, 10);
+        Steps(8);
+        Hits(3, 10);
+        Assert.Equal(ui.exhaustionSprite, slots[1].sprite);
+        Assert.Equal(ui.brokenLegSprite, slots[0].sprite);
+        Assert.Equal(10, player.HitPoints);
+        Assert.Equal(0.95f, player.GetCreepinessValue(), 3);
     }
 
     // Dodges (movement input given 0.5 s on): how far forward and how far to the right the player went.
