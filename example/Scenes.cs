@@ -247,6 +247,11 @@ public static class Scenes
         ncUI.exhaustionSpriteText = new Sprite("exhaustion text");
         ncUI.panicSpriteText = new Sprite("panic text");
         ncUI.healingSound = new AudioClip("healing");
+        for (int i = 0; i < 2; i++)
+        {
+            int slot = i;
+            conditions.transform.GetChild(i).GetComponent<Button>().onClick.AddListener(() => ncUI.NCButtonClicked(slot));
+        }
 
         var loading = Child(canvas, "Loading Screen");
         Child(loading, "Loading Bar").AddComponent<Slider>();

@@ -161,6 +161,38 @@ public class PlayerTests
         Assert.Equal(0.95f, player.GetCreepinessValue(), 3);
     }
 
+    // J13: the heal button (only with a condition) pauses the game with the conditions' buttons to choose from;
+    // submitting the chosen one removes its condition, plays the healing sound and unpauses.
+    [Fact]
+    public void HealsAChosenConditionFromTheConditionsUI()
+    {
+        Boot();
+        var ui = Object.FindObjectOfType<NegativeConditionsUIController>();
+        var first = GameObject.Find("First Negative Condition");
+        Press(KeyCode.Q);
+        Host.Step(Scenes.Frame);
+        Assert.Equal(1, Time.timeScale);
+
+        Hits(3, 10);
+        Steps(8);
+        Press(KeyCode.Q);
+        Host.Step(Scenes.Frame);
+        Assert.Equal(0, Time.timeScale);
+        Assert.True(InputManager.Instance.ModalUIOpen);
+        Assert.Same(first, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+        Assert.True(first.GetComponent<Button>().interactable);
+
+        Host.SetButton("Submit", true);
+        Host.Step(Scenes.Frame);
+        Host.SetButton("Submit", false);
+        Assert.Equal(ui.defaultSprite, first.GetComponent<Image>().sprite);
+        Assert.Equal(0.15f, player.GetCreepinessValue(), 3);
+        var audio = ui.GetComponent<AudioSource>();
+        Assert.True(audio.isPlaying && audio.clip == ui.healingSound);
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(InputManager.Instance.ModalUIOpen || first.GetComponent<Button>().interactable);
+    }
+
     // Dodges (movement input given 0.5 s on): how far forward and how far to the right the player went.
     static (float, float) Dodge()
     {
