@@ -193,6 +193,38 @@ public class PlayerTests
         Assert.False(InputManager.Instance.ModalUIOpen || first.GetComponent<Button>().interactable);
     }
 
+    // J14: a lethal hit starts the death cinematic (zoom, frozen enemies, no control); then the player respawns
+    // whole at the last spawn point, fading in, with the enemies back where they started.
+    [Fact]
+    public void DiesAndRespawnsAtTheLastSpawnPoint()
+    {
+        typeof(RespawnController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Swarmer swarmer = null;
+        Boot(() => swarmer = AddSwarmer(new Vector3(3, 0, 0)));
+        var fade = cam.GetComponent<CameraFade>();
+        player.transform.position = new Vector3(-5, 0, 5);
+        swarmer.transform.position = new Vector3(8, 0, 8);
+
+        player.TakeHit(swarmer.gameObject, 150);
+        Assert.Equal(0, player.HitPoints);
+        Host.SetAxis("Horizontal", 1);
+        Steps(5);
+        Host.SetAxis("Horizontal", 0);
+        Assert.InRange(player.transform.position.x, -6, -5);
+        Assert.True(swarmer.Frozen);
+        Assert.InRange(cam.fieldOfView, 15, 16);
+
+        Assert.True(Scenes.StepUntil(() => player.HitPoints == 100, 40));
+        Host.Step(Scenes.Frame);
+        Assert.Equal(Vector3.zero, player.transform.position);
+        Assert.Equal(new Vector3(3, 0, 0), swarmer.transform.position);
+        Assert.False(swarmer.Frozen);
+        Assert.True(fade.enabled && fade.fadeAmount > 0.9f);
+        Steps(1.1f);
+        Assert.False(fade.enabled);
+        Assert.Equal(30, cam.fieldOfView);
+    }
+
     // Dodges (movement input given 0.5 s on): how far forward and how far to the right the player went.
     static (float, float) Dodge()
     {
