@@ -225,6 +225,74 @@ public class PlayerTests
         Assert.Equal(30, cam.fieldOfView);
     }
 
+    // J15: each of the eight royal jellies, reached, gives its buff, shows its message (one line per interact press),
+    // chimes and removes itself when the text box closes; then the buffs' effects.
+    [Fact]
+    public void RoyalJelliesGiveTheirBuffs()
+    {
+        MapController.showUnvisitedRooms = false;
+        var buffs = (RoyalJelly.RoyalJellyBuffs[])System.Enum.GetValues(typeof(RoyalJelly.RoyalJellyBuffs));
+        Swarmer swarmer = null;
+        Boot(() =>
+        {
+            swarmer = AddSwarmer(new Vector3(-10, 0, -5));
+            foreach (var buff in buffs)
+            {
+                var go = Scenes.Obj("Royal Jelly " + buff, new Vector3(-10 + 3 * (int)buff, 0, -10));
+                go.AddComponent<DestroySelfTrigger>();
+                Host.SetField(go.AddComponent<RoyalJelly>(), "royalJellyBuff", buff);
+            }
+        });
+        var chime = new AudioClip("chime");
+        var audio = Object.FindObjectOfType<SceneAudioController>();
+        Host.SetField(audio, "chimeSound", chime);
+        var text = Object.FindObjectOfType<TextBox>();
+        float walked = Walk();
+
+        foreach (var buff in buffs)
+        {
+            var jelly = GameObject.Find("Royal Jelly " + buff);
+            player.transform.position = jelly.transform.position;
+            Host.Step(Scenes.Frame, 2);
+            Assert.Same(chime, audio.GetComponent<AudioSource>().LastOneShot);
+            Assert.True(player.CinematicActive);
+            Press(KeyCode.E);
+            Assert.StartsWith(buff == RoyalJelly.RoyalJellyBuffs.BeeSense ? "Hive Mind!" : buff + "!", text.dialogue.text);
+            Scenes.StepUntil(() => { Press(KeyCode.E); return !jelly.activeSelf; }, 6);
+            Assert.False(jelly.activeSelf || player.CinematicActive);
+            Assert.Equal(1, Time.timeScale);
+        }
+
+        Assert.Equal(1.3f, Walk() / walked, 2);
+        Assert.Equal(145, player.HitPoints);
+        Assert.Equal(145, player.MaxHitPoints);
+        Assert.Equal(1.45f, GameObject.Find("HP Slider").transform.localScale.x, 3);
+        Assert.True(MapController.showUnvisitedRooms && player.IsMetamorphomancyApplied());
+        var slot = GameObject.Find("First Negative Condition").GetComponent<Image>();
+        var ui = Object.FindObjectOfType<NegativeConditionsUIController>();
+        Hits(5, 1);
+        Assert.Equal(ui.defaultSprite, slot.sprite);
+        Hits(1, 1);
+        Assert.Equal(ui.brokenLegSprite, slot.sprite);
+        Steps(8);
+
+        player.transform.position = swarmer.transform.position + Vector3.back * 2;
+        Click(1, swarmer.transform.position);
+        Assert.True(Scenes.StepUntil(() => swarmer.IsDead(), 30));
+        Assert.Equal(144, player.HitPoints);
+    }
+
+    // How far the player walks in a second.
+    static float Walk()
+    {
+        var start = player.transform.position;
+        Host.SetAxis("Vertical", 1);
+        Steps(1);
+        Host.SetAxis("Vertical", 0);
+        Steps(1);
+        return Vector3.Distance(start, player.transform.position);
+    }
+
     // Dodges (movement input given 0.5 s on): how far forward and how far to the right the player went.
     static (float, float) Dodge()
     {
