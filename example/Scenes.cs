@@ -250,7 +250,9 @@ public static class Scenes
         for (int i = 0; i < 2; i++)
         {
             int slot = i;
-            conditions.transform.GetChild(i).GetComponent<Button>().onClick.AddListener(() => ncUI.NCButtonClicked(slot));
+            var button = conditions.transform.GetChild(i).GetComponent<Button>();
+            button.interactable = false;
+            button.onClick.AddListener(() => ncUI.NCButtonClicked(slot));
         }
 
         var loading = Child(canvas, "Loading Screen");

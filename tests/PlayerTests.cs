@@ -162,7 +162,8 @@ public class PlayerTests
     }
 
     // J13: the heal button (only with a condition) pauses the game with the conditions' buttons to choose from;
-    // submitting the chosen one removes its condition, plays the healing sound and unpauses.
+    // submitting the chosen one removes its condition, plays the healing sound and unpauses. The freed slot shows
+    // the next condition in turn (panic).
     [Fact]
     public void HealsAChosenConditionFromTheConditionsUI()
     {
@@ -173,8 +174,11 @@ public class PlayerTests
         Host.Step(Scenes.Frame);
         Assert.Equal(1, Time.timeScale);
 
-        Hits(3, 10);
+        Hits(3, 5);
         Steps(8);
+        Hits(3, 5);
+        Steps(8);
+        Assert.False(first.GetComponent<Button>().interactable);
         Press(KeyCode.Q);
         Host.Step(Scenes.Frame);
         Assert.Equal(0, Time.timeScale);
@@ -186,11 +190,15 @@ public class PlayerTests
         Host.Step(Scenes.Frame);
         Host.SetButton("Submit", false);
         Assert.Equal(ui.defaultSprite, first.GetComponent<Image>().sprite);
-        Assert.Equal(0.15f, player.GetCreepinessValue(), 3);
+        Assert.Equal(0.4f, player.GetCreepinessValue(), 3);
         var audio = ui.GetComponent<AudioSource>();
         Assert.True(audio.isPlaying && audio.clip == ui.healingSound);
         Assert.Equal(1, Time.timeScale);
         Assert.False(InputManager.Instance.ModalUIOpen || first.GetComponent<Button>().interactable);
+
+        Hits(3, 5);
+        Assert.Equal(ui.panicSprite, first.GetComponent<Image>().sprite);
+        Assert.Equal(0.975f, player.GetCreepinessValue(), 3);
     }
 
     // J14: a lethal hit starts the death cinematic (zoom, frozen enemies, no control); then the player respawns
@@ -280,6 +288,46 @@ public class PlayerTests
         Click(1, swarmer.transform.position);
         Assert.True(Scenes.StepUntil(() => swarmer.IsDead(), 30));
         Assert.Equal(144, player.HitPoints);
+    }
+
+    // J20: walking onto a switch starts a camera pan: while it lasts the player is locked (no movement, no attacks)
+    // and enemies are frozen; afterwards the held input moves the player again.
+    [Fact]
+    public void ACameraPanLocksThePlayer()
+    {
+        Swarmer swarmer = null;
+        var target = Vector3.zero;
+        Boot(() =>
+        {
+            swarmer = AddSwarmer(new Vector3(6, 0, -6));
+            var pan = Scenes.Obj("Pan").AddComponent<CameraPanTrigger>();
+            Host.SetField(pan, "objectToPanTo", Scenes.Obj("Pan Target", target = new Vector3(-8, 0, -8)));
+            Host.SetField(pan, "panInDuration", 1f);
+            Host.SetField(pan, "waitOnTargetDuration", 1f);
+            var button = Scenes.Obj("Switch", new Vector3(4, 0, 0));
+            button.AddComponent<BoxCollider>().isTrigger = true;
+            Host.SetField(button.AddComponent<CollisionEnterSwitch>(), "triggers", new Trigger[] { pan });
+        });
+
+        Host.SetAxis("Horizontal", 1);
+        Assert.True(Scenes.StepUntil(() => player.CinematicActive, 30));
+        Host.Step(Scenes.Frame);
+        float x = player.transform.position.x;
+        Assert.InRange(x, 3, 4);
+        Click(0, new Vector3(10, 0, 0));
+        Click(1, new Vector3(10, 0, 0));
+        Press(KeyCode.Space);
+        Steps(1.2f);
+        Assert.Equal(x, player.transform.position.x);
+        Assert.False(player.Dashing || player.StrongAttacking);
+        Assert.True(swarmer.Frozen);
+        Assert.Equal(target + CameraController.Instance.FollowOffset, cam.transform.position, new V(0.01f));
+
+        Assert.True(Scenes.StepUntil(() => !player.CinematicActive, 30));
+        Steps(0.5f);
+        Host.SetAxis("Horizontal", 0);
+        Assert.True(player.transform.position.x > x + 2);
+        Assert.False(swarmer.Frozen);
     }
 
     // How far the player walks in a second.

@@ -146,6 +146,7 @@ public class Player : MonoBehaviour, IAttacker {
 	private int brokenLegCounter;
 	private int exhaustionCounter;
 	private int panicCounter;
+	private NegativeCondition lastNegativeCondition;
 
 	private bool metamorphomancyApplied;
 	private bool bloodthirsty;
@@ -509,22 +510,26 @@ public class Player : MonoBehaviour, IAttacker {
 		ChangePlayerState(typeof(StunnedState).Name);
 	}
 
-	// Gains the first condition (broken leg, exhaustion, panic) the player hasn't got, while the UI has a free slot.
+	// Gains the next condition in turn (broken leg, exhaustion, panic, broken leg, ...) the player hasn't got, while
+	// the UI has a free slot.
 	private bool TryGainNegativeCondition() {
 		if (NegativeConditionCount >= maxNegativeConditions) {
 			return false;
 		}
 
-		NegativeCondition condition;
-		if (brokenLegCounter == 0) {
+		NegativeCondition condition = lastNegativeCondition;
+		do {
+			condition = condition == NegativeCondition.Panic ? NegativeCondition.BrokenLeg : condition + 1;
+		} while (condition == NegativeCondition.BrokenLeg ? brokenLegCounter > 0
+			: condition == NegativeCondition.Exhaustion ? exhaustionCounter > 0 : panicCounter > 0);
+		lastNegativeCondition = condition;
+
+		if (condition == NegativeCondition.BrokenLeg) {
 			brokenLegCounter++;
-			condition = NegativeCondition.BrokenLeg;
-		} else if (exhaustionCounter == 0) {
+		} else if (condition == NegativeCondition.Exhaustion) {
 			exhaustionCounter++;
-			condition = NegativeCondition.Exhaustion;
 		} else {
 			panicCounter++;
-			condition = NegativeCondition.Panic;
 		}
 
 		NegativeConditionsUI.ShowCondition(condition);
