@@ -33,7 +33,7 @@ public class PlayerTests
         Steps(2);
         var p = player.transform.position;
         Assert.InRange(p.x, 6f, 9f);
-        Assert.Equal(p + CameraController.Instance.FollowOffset, cam.transform.position, new V(0.1f));
+        Assert.Equal(p + CameraController.Instance.FollowOffset, cam.transform.position, new Near(0.1f));
     }
 
     // J9: a dodge thrusts the player forward for a moment; with a broken leg it is a longer, shorter knock-down.
@@ -321,7 +321,7 @@ public class PlayerTests
         Assert.Equal(x, player.transform.position.x);
         Assert.False(player.Dashing || player.StrongAttacking);
         Assert.True(swarmer.Frozen);
-        Assert.Equal(target + CameraController.Instance.FollowOffset, cam.transform.position, new V(0.01f));
+        Assert.Equal(target + CameraController.Instance.FollowOffset, cam.transform.position, new Near(0.01f));
 
         Assert.True(Scenes.StepUntil(() => !player.CinematicActive, 30));
         Steps(0.5f);
@@ -417,12 +417,13 @@ public class PlayerTests
         Host.Step(Scenes.Frame);
         Host.SetKey(key, false);
     }
-}
 
-class V : System.Collections.Generic.IEqualityComparer<Vector3>
-{
-    readonly float tolerance;
-    public V(float tolerance) { this.tolerance = tolerance; }
-    public bool Equals(Vector3 a, Vector3 b) { return (a - b).magnitude <= tolerance; }
-    public int GetHashCode(Vector3 v) { return 0; }
+    // Vectors equal within the tolerance.
+    class Near : System.Collections.Generic.IEqualityComparer<Vector3>
+    {
+        readonly float tolerance;
+        public Near(float tolerance) { this.tolerance = tolerance; }
+        public bool Equals(Vector3 a, Vector3 b) { return (a - b).magnitude <= tolerance; }
+        public int GetHashCode(Vector3 v) { return 0; }
+    }
 }
