@@ -282,6 +282,13 @@ public static class Scenes
         ncUI.exhaustionSpriteText = new Sprite("exhaustion text");
         ncUI.panicSpriteText = new Sprite("panic text");
         ncUI.healingSound = new AudioClip("healing");
+        for (int i = 0; i < 2; i++)
+        {
+            int slot = i;
+            var button = conditions.transform.GetChild(i).GetComponent<Button>();
+            button.interactable = false;
+            button.onClick.AddListener(() => ncUI.NCButtonClicked(slot));
+        }
 
         var loading = Child(canvas, "Loading Screen");
         Child(loading, "Loading Bar").AddComponent<Slider>();
