@@ -189,6 +189,7 @@ public static class Scenes
         var hpSliderObject = Child(hp, "HP Slider");
         hpSliderObject.AddComponent<RectTransform>();
         var hpSlider = hpSliderObject.AddComponent<Slider>();
+        hpSlider.maxValue = 100; // the player's starting hit points, as set in the scene
         Child(hpSlider.gameObject, "Fill").AddComponent<Image>();
         var hpUI = hp.AddComponent<PlayerHitPointsUI>();
         Host.SetField(hpUI, "greenYellowColorThreshold", 0.5f);
