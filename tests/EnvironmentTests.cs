@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using Assets.Code.Triggers;
 using Xunit;
@@ -49,6 +48,133 @@ public class EnvironmentTests
         }
         Assert.Empty(Object.FindObjectsOfType<HealthOrb>());
         Assert.Equal(80, player.HitPoints);
+    }
+
+    static Trigger Track(string clip, bool changingMusic)
+    {
+        var track = Scenes.Obj(clip).AddComponent<TrackChangeTrigger>();
+        track.trackToChangeTo = new AudioClip(clip);
+        Host.SetField(track, "changingMusic", changingMusic);
+        Host.SetField(track, "fadeSpeed", 0.5f);
+        return track;
+    }
+
+    static SetActiveTrigger Shows(GameObject target)
+    {
+        var show = Scenes.Obj("Show " + target.name).AddComponent<SetActiveTrigger>();
+        Host.SetField(show, "active", true);
+        Host.SetField(show, "objectToActivate", target);
+        target.SetActive(false);
+        return show;
+    }
+
+    // J39: a switch's triggers play a sound, show an object, raise a plaque, destroy an object, change
+    // the music with fades (or play a one-shot), and set a remote switch in another room.
+    [Fact]
+    public void TriggersDoWhatTheySay()
+    {
+        AudioSource sound = null;
+        GameObject bridge = null, vase = null, plaque = null, ladder = null;
+        Scenes.Boot(() =>
+        {
+            var sfx = Scenes.Obj("Gong");
+            sound = sfx.AddComponent<AudioSource>();
+            Host.SetField(sfx.AddComponent<SoundEffectTrigger>(), "audioClipToPlay", new AudioClip("gong"));
+            bridge = Scenes.Obj("Bridge");
+            vase = Scenes.Obj("Vase");
+            plaque = Scenes.Obj("Plaque", new Vector3(0, 0, -5));
+            Kit.Switch(new Vector3(6, 0, 0), sfx.GetComponent<Trigger>(), Shows(bridge), plaque.AddComponent<PlaqueTrigger>(),
+                vase.AddComponent<DestroySelfTrigger>(), Track("Hive Theme", true), Track("Sting", false));
+            var remote = Scenes.Obj("Remote").AddComponent<RemoteTrigger>();
+            Host.SetField(remote, "id", "ladder");
+            Kit.Switch(new Vector3(-6, 0, 0), remote, Track("Boss Theme", true)).ableToTurnInactive = false;
+        }, () =>
+        {
+            ladder = Scenes.Obj("Ladder");
+            var sw = Scenes.Obj("Ladder Switch").AddComponent<RemoteSwitch>();
+            Host.SetField(sw, "id", "ladder");
+            Host.SetField(sw, "triggers", new Trigger[] { Shows(ladder) });
+        });
+        var player = Object.FindObjectOfType<Player>();
+        var music = Object.FindObjectOfType<SceneAudioController>().MusicAudioSource;
+        Assert.Equal(-1, plaque.transform.position.y);
+
+        Kit.Move(player, new Vector3(6, 0, 0));
+        Assert.True(sound.isPlaying);
+        Assert.Equal(0.75f, sound.volume);
+        Assert.True(bridge.activeSelf);
+        Assert.False(vase.activeSelf);
+        Assert.Equal("Sting", music.LastOneShot.name);
+        Assert.True(Scenes.StepUntil(() => music.volume == 0.8f));
+        Assert.Equal("Hive Theme", music.clip.name);
+        Assert.True(Scenes.StepUntil(() => plaque.transform.position.y > -0.01f));
+        Kit.Move(player, new Vector3(0, 0, -3));
+        Assert.False(sound.isPlaying);
+        Assert.False(bridge.activeSelf);
+
+        Kit.Move(player, new Vector3(-6, 0, 0));
+        Assert.True(music.volume < 0.8f && music.clip.name == "Hive Theme");
+        Assert.True(Scenes.StepUntil(() => music.clip.name == "Boss Theme"));
+        Assert.True(Scenes.StepUntil(() => music.volume == 0.8f));
+        Kit.Move(player, new Vector3(0, 0, 10), () => ladder != null && ladder.activeSelf);
+    }
+
+    // J42: grass rustles, a fan turns, a shadow copies the player (and goes with its target), a sign faces
+    // the camera, the cell light turns to a lamp the player enters, the spotlight follows, the UI is
+    // deactivated on load, the debug spawner places the player.
+    [Fact]
+    public void EnvironmentPiecesDoTheirThing()
+    {
+        GameObject fan = null, shadow = null, leafShadow = null, leaf = null, sign = null, ui = null;
+        AudioSource grass = null;
+        Scenes.Boot(() =>
+        {
+            var tall = Scenes.Obj("Tall Grass", new Vector3(-6, 0, -6));
+            tall.AddComponent<BoxCollider>().isTrigger = true;
+            grass = tall.AddComponent<AudioSource>();
+            tall.AddComponent<TallGrass>().rustlingSounds = new[] { new AudioClip("rustle") };
+            fan = Scenes.Obj("Fan");
+            Host.SetField(fan.AddComponent<RotateSelf>(), "rotationSpeed", new Vector3(0, 90, 0));
+            shadow = Scenes.Obj("Shadow", new Vector3(0, 0.1f, 0));
+            var copy = shadow.AddComponent<CopyPositionOfObject>();
+            copy.objectToFollow = Object.FindObjectOfType<Player>().gameObject;
+            copy.copyY = false;
+            leaf = Scenes.Obj("Leaf");
+            leafShadow = Scenes.Obj("Leaf Shadow");
+            leafShadow.AddComponent<CopyPositionOfObject>().objectToFollow = leaf;
+            sign = Scenes.Obj("Sign");
+            sign.AddComponent<CameraFacingBillboard>();
+            var lamp = Scenes.Obj("Lamp", new Vector3(-12, 1, 0));
+            lamp.AddComponent<SphereCollider>().isTrigger = true;
+            lamp.GetComponent<SphereCollider>().radius = 3;
+            lamp.AddComponent<EnvironmentPointLight>();
+            ui = Scenes.Obj("UI");
+            Scenes.Obj("Menu Loader").AddComponent<DeactivateUIonLoad>();
+        });
+        var player = Object.FindObjectOfType<Player>();
+        var cellLight = player.transform.Find("Cell Light");
+        float turned = fan.transform.eulerAngles.y;
+        Host.Step(Scenes.Frame, 30);
+        Assert.Equal(90, Mathf.DeltaAngle(turned, fan.transform.eulerAngles.y), 1);
+        Assert.Equal(Camera.main.transform.rotation, sign.transform.rotation);
+        Assert.True(cellLight.position.x > 0.5f);
+        Assert.False(ui.activeSelf);
+        Assert.Equal(player.transform.position + new Vector3(0, 10, 0), GameObject.Find("Spotlight").transform.position);
+
+        Kit.Move(player, new Vector3(-6, 0, -6));
+        Assert.True(grass.isPlaying);
+        Assert.Equal("rustle", grass.clip.name);
+        Assert.Equal(new Vector3(-6, 0.1f, -6), shadow.transform.position);
+        Object.Destroy(leaf);
+        Kit.Move(player, new Vector3(-10, 0, 0));
+        Host.Step(Scenes.Frame, 60);
+        Assert.True(leafShadow == null);
+        Assert.True(cellLight.position.x < player.transform.position.x - 0.5f);
+
+        var spawner = Scenes.Obj("Debug Spawner", new Vector3(3, 0, -3)).AddComponent<DebugPlayerSpawner>();
+        spawner.player = player.gameObject;
+        Host.Step(Scenes.Frame);
+        Assert.Equal(new Vector3(3, 0, -3), player.transform.position);
     }
 }
 
