@@ -13,12 +13,12 @@ namespace FluentBehaviourTree
 
 		public BehaviourTreeBuilder Selector(string name)
 		{
-			return Open(new SelectorNode(name));
+			return Open(new CompositeNode(name, BehaviourTreeStatus.Failure));
 		}
 
 		public BehaviourTreeBuilder Sequence(string name)
 		{
-			return Open(new SequenceNode(name));
+			return Open(new CompositeNode(name, BehaviourTreeStatus.Success));
 		}
 
 		public BehaviourTreeBuilder Parallel(string name, int numRequiredToFail, int numRequiredToSucceed)

@@ -11,15 +11,18 @@ namespace FluentBehaviourTree
 		void AddChild(IBehaviourTreeNode child);
 	}
 
-	// Ticks children in order; returns the first status that is not Failure, or Failure if all fail.
-	public class SelectorNode : IParentBehaviourTreeNode
+	// Ticks children in order and returns the first status that is not passOn, or passOn if every child gives it:
+	// a selector passes on Failure, a sequence passes on Success.
+	public class CompositeNode : IParentBehaviourTreeNode
 	{
 		readonly string name;
+		readonly BehaviourTreeStatus passOn;
 		readonly List<IBehaviourTreeNode> children = new List<IBehaviourTreeNode>();
 
-		public SelectorNode(string name)
+		public CompositeNode(string name, BehaviourTreeStatus passOn)
 		{
 			this.name = name;
+			this.passOn = passOn;
 		}
 
 		public void AddChild(IBehaviourTreeNode child)
@@ -32,42 +35,12 @@ namespace FluentBehaviourTree
 			foreach (var child in children)
 			{
 				var status = child.Tick(time);
-				if (status != BehaviourTreeStatus.Failure)
+				if (status != passOn)
 				{
 					return status;
 				}
 			}
-			return BehaviourTreeStatus.Failure;
-		}
-	}
-
-	// Ticks children in order; returns the first status that is not Success, or Success if all succeed.
-	public class SequenceNode : IParentBehaviourTreeNode
-	{
-		readonly string name;
-		readonly List<IBehaviourTreeNode> children = new List<IBehaviourTreeNode>();
-
-		public SequenceNode(string name)
-		{
-			this.name = name;
-		}
-
-		public void AddChild(IBehaviourTreeNode child)
-		{
-			children.Add(child);
-		}
-
-		public BehaviourTreeStatus Tick(TimeData time)
-		{
-			foreach (var child in children)
-			{
-				var status = child.Tick(time);
-				if (status != BehaviourTreeStatus.Success)
-				{
-					return status;
-				}
-			}
-			return BehaviourTreeStatus.Success;
+			return passOn;
 		}
 	}
 
