@@ -46,6 +46,17 @@ public class StartTests
         Press(KeyCode.Return);
         Assert.Equal(2, Host.GuiLabels.Count(l => l == "Error: no command found matching name 'Fly'"));
 
+        // Gameplay input is off while the console is open; a room that doesn't exist is an error, not a switch.
+        Host.SetAxis("Horizontal", 1);
+        Host.TypeText("LoadScene Nowhere");
+        Host.Step(Scenes.Frame);
+        Press(KeyCode.Return);
+        Assert.Contains("Switching to scene 'Nowhere'.", Host.GuiLabels);
+        Assert.True(Scenes.StepUntil(() => Host.Log.Any(l => l.StartsWith("[Error]") && l.Contains("Nowhere"))));
+        Host.SetAxis("Horizontal", 0);
+        Assert.Equal(Vector3.zero, Object.FindObjectOfType<Player>().transform.position);
+        Assert.Equal(Scenes.FirstRoom, SceneManager.GetActiveScene().name);
+
         Press(KeyCode.Escape);
         Assert.Empty(Host.GuiLabels);
         Assert.False(InputManager.Instance.ModalUIOpen);
