@@ -49,7 +49,7 @@ public class HoneyTests
         Kit.Move(player, new Vector3(15, 0, 0));
         Assert.True(Scenes.StepUntil(() => player.HitPoints < 100));
         Assert.Equal(90, player.HitPoints);
-        Assert.True(player.transform.position.x < 10);
+        Assert.True(player.transform.position.x < 1); // the spawner stays put while the player drowns
         Assert.True(Vector3.Distance(spawner.position, player.transform.position) < 0.5f);
         Assert.Equal(pool.transform.position, bottom.position);
         player.ApplyMetamorphomancyBuff();

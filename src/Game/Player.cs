@@ -420,6 +420,11 @@ public class Player : MonoBehaviour, IAttacker {
 
 	void OnCollisionEnter(Collision collision) {
 		TryDashHit(collision.gameObject);
+		// Honey's bottom layer sinks a player without Metamorphomancy: drowning until warped back to the spawner.
+		var poolBottomLayer = collision.gameObject.GetComponent<PoolBottomLayer>();
+		if (poolBottomLayer != null && !IsMetamorphomancyApplied() && !poolBottomLayer.PoolLowering) {
+			Drowning = true;
+		}
 	}
 
 	void OnCollisionStay(Collision collision) {
