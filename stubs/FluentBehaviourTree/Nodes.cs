@@ -15,13 +15,11 @@ namespace FluentBehaviourTree
 	// a selector passes on Failure, a sequence passes on Success.
 	public class CompositeNode : IParentBehaviourTreeNode
 	{
-		readonly string name;
 		readonly BehaviourTreeStatus passOn;
 		readonly List<IBehaviourTreeNode> children = new List<IBehaviourTreeNode>();
 
 		public CompositeNode(string name, BehaviourTreeStatus passOn)
 		{
-			this.name = name;
 			this.passOn = passOn;
 		}
 
@@ -48,14 +46,12 @@ namespace FluentBehaviourTree
 	// numRequiredToSucceed succeed, else Running.
 	public class ParallelNode : IParentBehaviourTreeNode
 	{
-		readonly string name;
 		readonly int numRequiredToFail;
 		readonly int numRequiredToSucceed;
 		readonly List<IBehaviourTreeNode> children = new List<IBehaviourTreeNode>();
 
 		public ParallelNode(string name, int numRequiredToFail, int numRequiredToSucceed)
 		{
-			this.name = name;
 			this.numRequiredToFail = numRequiredToFail;
 			this.numRequiredToSucceed = numRequiredToSucceed;
 		}
@@ -135,12 +131,10 @@ namespace FluentBehaviourTree
 	// Success when the predicate holds, else Failure.
 	public class ConditionNode : IBehaviourTreeNode
 	{
-		readonly string name;
 		readonly Func<TimeData, bool> predicate;
 
 		public ConditionNode(string name, Func<TimeData, bool> predicate)
 		{
-			this.name = name;
 			this.predicate = predicate;
 		}
 
@@ -153,12 +147,10 @@ namespace FluentBehaviourTree
 	// Returns whatever its function returns.
 	public class ActionNode : IBehaviourTreeNode
 	{
-		readonly string name;
 		readonly Func<TimeData, BehaviourTreeStatus> fn;
 
 		public ActionNode(string name, Func<TimeData, BehaviourTreeStatus> fn)
 		{
-			this.name = name;
 			this.fn = fn;
 		}
 

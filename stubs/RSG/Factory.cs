@@ -87,11 +87,6 @@ namespace RSG.Factory
 			return instance;
 		}
 
-		public T ResolveDep<T>()
-		{
-			return (T)ResolveDep(typeof(T));
-		}
-
 		// Fills every public settable [Dependency] property of the object's runtime type.
 		public void ResolveDependencies(object obj)
 		{

@@ -10,9 +10,6 @@ namespace RSG
 	{
 		// Time since the previous timer update.
 		public float deltaTime;
-
-		// Time since the wait began.
-		public float elapsedTime;
 	}
 
 	public interface IPromiseTimer
@@ -64,7 +61,7 @@ namespace RSG
 			foreach (var wait in current)
 			{
 				wait.elapsed += deltaTime;
-				var time = new PromiseTimeData { deltaTime = deltaTime, elapsedTime = (float)wait.elapsed };
+				var time = new PromiseTimeData { deltaTime = deltaTime };
 				bool done;
 				try
 				{

@@ -22,9 +22,6 @@ namespace RSG
 		// Pops and exits the active child (and its descendants).
 		void PopState();
 
-		// Passes the event down the active chain to the deepest active state; ignored if it has no handler.
-		void TriggerEvent(string name);
-
 		void TriggerEvent(string name, EventArgs eventArgs);
 	}
 
@@ -178,11 +175,6 @@ namespace RSG
 			}
 			activeChildren.RemoveAt(activeChildren.Count - 1);
 			top.Exit();
-		}
-
-		public void TriggerEvent(string name)
-		{
-			TriggerEvent(name, EventArgs.Empty);
 		}
 
 		public void TriggerEvent(string name, EventArgs eventArgs)

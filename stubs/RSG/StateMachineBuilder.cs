@@ -21,8 +21,6 @@ namespace RSG
 
 		IStateBuilder<T, TParent> Condition(Func<bool> predicate, Action<T> action);
 
-		IStateBuilder<T, TParent> Event(string name, Action<T> action);
-
 		IStateBuilder<T, TParent> Event<TEvent>(string name, Action<T, TEvent> action) where TEvent : EventArgs;
 
 		// Finishes this state; back to the builder it was declared on.
@@ -80,12 +78,6 @@ namespace RSG
 			return this;
 		}
 
-		public IStateBuilder<T, TParent> Event(string name, Action<T> action)
-		{
-			state.SetEvent(name, eventArgs => action(state));
-			return this;
-		}
-
 		public IStateBuilder<T, TParent> Event<TEvent>(string name, Action<T, TEvent> action) where TEvent : EventArgs
 		{
 			state.SetEvent(name, eventArgs => action(state, (TEvent)eventArgs));
@@ -101,11 +93,6 @@ namespace RSG
 	public class StateMachineBuilder
 	{
 		readonly NormalState root = new NormalState();
-
-		public IStateBuilder<T, StateMachineBuilder> State<T>() where T : AbstractState, new()
-		{
-			return State<T>(typeof(T).Name);
-		}
 
 		public IStateBuilder<T, StateMachineBuilder> State<T>(string name) where T : AbstractState, new()
 		{

@@ -30,12 +30,6 @@ namespace UnityEngine.UI
 		private float maximum = 1f;
 		private float current;
 
-		public float minValue
-		{
-			get { return minimum; }
-			set { minimum = value; this.value = current; }
-		}
-
 		public float maxValue
 		{
 			get { return maximum; }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the coroutine scheduler. A coroutine runs at once up to its first
 // yield, then at most once a frame after Update: `yield return null` next frame (also at timeScale 0),
-// WaitForSeconds in scaled time, WaitForSecondsRealtime/WaitUntil/WaitWhile by their condition,
+// WaitForSeconds in scaled time, WaitForSecondsRealtime by its condition,
 // WaitForEndOfFrame after OnGUI, a Coroutine or IEnumerator when it ends, an AsyncOperation when done.
 // Coroutines stop when their MonoBehaviour is destroyed or its GameObject is deactivated.
 using System;
@@ -21,19 +21,6 @@ namespace UnityEngine
 			running.Add(coroutine);
 			Advance(coroutine);
 			return coroutine;
-		}
-
-		internal static void Stop(MonoBehaviour owner, Coroutine coroutine)
-		{
-			if (coroutine != null && coroutine.owner == owner) coroutine.done = true;
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in running)
-			{
-				if (c.owner == owner && c.routine == routine) c.done = true;
-			}
 		}
 
 		internal static void StopAll(MonoBehaviour owner)

@@ -15,16 +15,9 @@ namespace UnityEngine
 		Transform m_Transform;
 		string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, true)
 		{
 			Engine.RegisterNewRoot(this);
-		}
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type type in components) AddComponent(type);
 		}
 
 		// A GameObject in no scene yet (Instantiate and prefabs place it afterwards).
@@ -35,7 +28,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 
 		public int layer { get; set; }
 
@@ -134,20 +126,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			return components.FirstOrDefault(c => c.GetType().Name == type);
-		}
-
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-
-		public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(components.OfType<T>());
-		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
@@ -166,8 +145,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
-
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -175,11 +152,6 @@ namespace UnityEngine
 			var results = new List<T>();
 			CollectInChildren(results, includeInactive);
 			return results.ToArray();
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return GetComponentsInChildren<Component>(includeInactive).Where(type.IsInstanceOfType).ToArray();
 		}
 
 		void CollectInChildren<T>(List<T> results, bool includeInactive)
@@ -197,16 +169,6 @@ namespace UnityEngine
 				if (found != null) return found;
 			}
 			return default(T);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var results = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.parent)
-			{
-				if (includeInactive || t.gameObject.activeInHierarchy) results.AddRange(t.gameObject.components.OfType<T>());
-			}
-			return results.ToArray();
 		}
 
 		// ---- finding ----
@@ -232,13 +194,6 @@ namespace UnityEngine
 				t = t.parent;
 			}
 			return !rooted || t == null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return Engine.LiveGameObjects().FirstOrDefault(go => go.tag == tag);
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)

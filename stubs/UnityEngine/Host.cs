@@ -108,13 +108,6 @@ namespace UnityEngine
 			GUI.typedText += text;
 		}
 
-		/// Screen.width and Screen.height (1920 x 1080 after Reset).
-		public static void SetScreenSize(int width, int height)
-		{
-			Screen.width = width;
-			Screen.height = height;
-		}
-
 		// ---- scene data ----
 
 		/// Sets a field (private and serialized ones too) or else a property of `target`, searching its

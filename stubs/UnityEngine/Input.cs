@@ -46,29 +46,15 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !previousKeys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && previousKeys.Contains(key); }
 
-		public static bool GetButton(string buttonName) { return buttons.Contains(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return buttons.Contains(buttonName) && !previousButtons.Contains(buttonName); }
-		public static bool GetButtonUp(string buttonName) { return !buttons.Contains(buttonName) && previousButtons.Contains(buttonName); }
 
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float value) ? value : 0f; }
 		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		public static Vector3 mousePosition { get { return Host.MousePosition; } }
-
-		public static bool anyKey { get { return keys.Count > 0 || buttons.Count > 0; } }
-		public static bool anyKeyDown
-		{
-			get { return KeysDownThisFrame().Count > 0 || buttons.Any(b => !previousButtons.Contains(b)); }
-		}
-
-		public static void ResetInputAxes()
-		{
-			axes.Clear();
-		}
 	}
 
 	public enum KeyCode

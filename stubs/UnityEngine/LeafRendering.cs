@@ -156,23 +156,9 @@ namespace UnityEngine
 			vectors[name] = value;
 		}
 
-		public Vector4 GetVector(string name)
-		{
-			Vector4 value;
-			vectors.TryGetValue(name, out value);
-			return value;
-		}
-
 		public void SetFloat(string name, float value)
 		{
 			floats[name] = value;
-		}
-
-		public float GetFloat(string name)
-		{
-			float value;
-			floats.TryGetValue(name, out value);
-			return value;
 		}
 	}
 

@@ -2,14 +2,11 @@
 // dispatched by Engine) with coroutines, and the yield instructions coroutines wait on.
 using System;
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
@@ -20,21 +17,6 @@ namespace UnityEngine
 			}
 			return Coroutines.Start(this, routine);
 		}
-
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo method = Messages.Find(GetType(), methodName);
-			if (method == null) throw new MissingMethodException(GetType().Name, methodName);
-			object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
-			var routine = method.Invoke(this, args) as IEnumerator;
-			return routine != null ? StartCoroutine(routine) : null;
-		}
-
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
-		public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -82,28 +64,11 @@ namespace UnityEngine
 	/// Resumes after this frame's OnGUI.
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	/// Resumes on the next frame (there is no separate physics step to wait for).
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
 	}
 }

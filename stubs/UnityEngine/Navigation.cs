@@ -9,10 +9,6 @@ namespace UnityEngine
 	public struct NavMeshHit
 	{
 		public Vector3 position { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public int mask { get; set; }
-		public bool hit { get; set; }
 	}
 
 	public static class NavMesh
@@ -31,7 +27,7 @@ namespace UnityEngine
 		/// Everything is on the navmesh: the nearest point is the point itself.
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = true };
+			hit = new NavMeshHit { position = sourcePosition };
 			return true;
 		}
 
@@ -48,40 +44,21 @@ namespace UnityEngine
 
 	public class NavMeshObstacle : Behaviour
 	{
-		public bool carving { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
-		public Vector3 velocity { get; set; }
 	}
 
 	public class NavMeshAgent : Behaviour
 	{
 		Vector3 m_Destination;
 		bool m_HasPath;
-		Vector3 m_Velocity;
 
 		public float speed { get; set; } = 3.5f;
-		public float acceleration { get; set; } = 8f;
-		public float angularSpeed { get; set; } = 120f;
 		public float stoppingDistance { get; set; }
-		public bool autoBraking { get; set; } = true;
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		public float baseOffset { get; set; }
-		public int areaMask { get; set; } = NavMesh.AllAreas;
 		public bool updatePosition { get; set; } = true;
 		public bool updateRotation { get; set; } = true;
 		public bool isStopped { get; set; }
 
 		public bool isOnNavMesh { get { return isActiveAndEnabled && gameObject.IsLive; } }
 		public bool pathPending { get { return false; } }
-		public bool hasPath { get { return m_HasPath; } }
-		public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-		public Vector3 desiredVelocity { get { return m_Velocity; } }
-		public Vector3 nextPosition { get { return transform.position; } set { transform.position = value; } }
-		public Vector3 steeringTarget { get { return m_HasPath ? m_Destination : transform.position; } }
 
 		public Vector3 destination
 		{
@@ -104,23 +81,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void Stop() { isStopped = true; m_Velocity = Vector3.zero; }
+		public void Stop() { isStopped = true; }
 		public void Resume() { isStopped = false; }
 
 		public void ResetPath()
 		{
 			m_HasPath = false;
-			m_Velocity = Vector3.zero;
 		}
-
-		public bool Warp(Vector3 newPosition)
-		{
-			transform.position = newPosition;
-			ResetPath();
-			return true;
-		}
-
-		public void Move(Vector3 offset) { transform.position += Flat(offset); }
 
 		/// Walks maxDistance along the path: hit.position is where that ends (the destination if nearer,
 		/// the agent's own position without a path). Returns false: no area boundary is ever met.
@@ -133,7 +100,7 @@ namespace UnityEngine
 				Vector3 toDestination = Flat(m_Destination - from);
 				to = from + Vector3.ClampMagnitude(toDestination, maxDistance);
 			}
-			hit = new NavMeshHit { position = to, normal = Vector3.up, distance = (to - from).magnitude, mask = 1, hit = false };
+			hit = new NavMeshHit { position = to };
 			return false;
 		}
 
@@ -152,22 +119,13 @@ namespace UnityEngine
 
 		void Walk(float dt)
 		{
-			if (!m_HasPath || isStopped || dt <= 0f)
-			{
-				m_Velocity = Vector3.zero;
-				return;
-			}
+			if (!m_HasPath || isStopped || dt <= 0f) return;
 			Vector3 position = transform.position;
 			Vector3 toTarget = Flat(m_Destination - position);
 			float distance = toTarget.magnitude;
 			float step = Mathf.Min(speed * dt, distance - stoppingDistance);
-			if (step <= 1E-6f)
-			{
-				m_Velocity = Vector3.zero;
-				return;
-			}
+			if (step <= 1E-6f) return;
 			Vector3 direction = toTarget / distance;
-			m_Velocity = direction * (step / dt);
 			if (updatePosition) transform.position = position + direction * step;
 			if (updateRotation) transform.rotation = Quaternion.LookRotation(direction);
 		}

@@ -27,8 +27,6 @@ namespace UnityEngine
 		internal virtual string GetObjectName() { return objectName; }
 		internal virtual void SetObjectName(string value) { objectName = value; }
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID() { return instanceId; }
 
 		public override string ToString() { return (IsNull(this) ? "null" : name) + " (" + GetType().FullName + ")"; }
@@ -49,10 +47,6 @@ namespace UnityEngine
 		// ---- Destroy ----
 
 		public static void Destroy(Object obj) { Engine.ScheduleDestroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
-		public static void DestroyObject(Object obj) { Destroy(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -95,45 +89,13 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		public static Object Instantiate(Object original)
-		{
-			return Clone(original, null, false, Vector3.zero, Quaternion.identity, true);
-		}
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Clone(original, null, true, position, rotation, true);
 		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Clone(original, parent, true, position, rotation, true);
-		}
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Clone(original, parent, false, Vector3.zero, Quaternion.identity, false);
-		}
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Clone(original, parent, false, Vector3.zero, Quaternion.identity, instantiateInWorldSpace);
-		}
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Instantiate((Object)original);
-		}
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
-		}
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent);
-		}
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, worldPositionStays);
 		}
 
 		static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation, bool worldSpace)
@@ -282,19 +244,5 @@ namespace UnityEngine
 			}
 			return value;
 		}
-	}
-
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
 	}
 }

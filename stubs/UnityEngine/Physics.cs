@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: physics. Colliders are spheres, boxes (axis-aligned in the world) and
-// capsules placed by their transform's position, rotation and scale. Queries (Raycast, RaycastAll,
+// capsules placed by their transform's position, rotation and scale. Queries (RaycastAll,
 // OverlapSphere, with layer masks) are computed from them. Rigidbodies move their transform by their
 // velocity on each fixed step (forces integrate, drag damps; no gravity, no collision response).
 // After LateUpdate, overlapping pairs (one side with a Rigidbody) get OnTrigger*/OnCollision* messages.
@@ -14,19 +14,14 @@ namespace UnityEngine
 	[Flags]
 	public enum RigidbodyConstraints
 	{
-		None = 0,
 		FreezePositionX = 2,
 		FreezePositionY = 4,
 		FreezePositionZ = 8,
 		FreezeRotationX = 16,
 		FreezeRotationY = 32,
 		FreezeRotationZ = 64,
-		FreezePosition = 14,
 		FreezeRotation = 112,
-		FreezeAll = 126
 	}
-
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
 
 	public struct LayerMask
 	{
@@ -34,8 +29,6 @@ namespace UnityEngine
 		static string[] names = NewNames();
 
 		int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
@@ -65,19 +58,6 @@ namespace UnityEngine
 			}
 			return -1;
 		}
-
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string layerName in layerNames)
-			{
-				int layer = NameToLayer(layerName);
-				if (layer >= 0) mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 
 	// ---- colliders ----
@@ -104,24 +84,6 @@ namespace UnityEngine
 		}
 
 		internal float CoreDistance(Vector3 p) { return (p - ClosestCorePoint(p)).magnitude; }
-
-		internal Vector3 ClosestPoint(Vector3 p)
-		{
-			Vector3 core = ClosestCorePoint(p);
-			Vector3 away = p - core;
-			float dist = away.magnitude;
-			return dist <= radius ? p : core + away / dist * radius;
-		}
-
-		internal Bounds Bounds
-		{
-			get
-			{
-				Vector3 r = new Vector3(radius, radius, radius);
-				Vector3 lo = Vector3.Min(a, b) - r, hi = Vector3.Max(a, b) + r;
-				return new Bounds((lo + hi) * 0.5f, hi - lo);
-			}
-		}
 
 		// Distance between two cores (boxes are axis-aligned; a segment is searched along its length).
 		internal static float CoreDistance(Shape s, Shape o)
@@ -237,7 +199,6 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public float contactOffset { get; set; } = 0.01f;
 
 		public Rigidbody attachedRigidbody
 		{
@@ -252,22 +213,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Bounds bounds { get { return WorldShape().Bounds; } }
-
-		public Vector3 ClosestPoint(Vector3 position) { return WorldShape().ClosestPoint(position); }
-		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = default(RaycastHit);
-			if (!WorldShape().Raycast(ray.origin, ray.direction, out float distance, out Vector3 normal) || distance > maxDistance) return false;
-			hitInfo = new RaycastHit(this, ray.GetPoint(distance), normal, distance);
-			return true;
-		}
-
 		internal virtual Shape WorldShape() { return Shape.Sphere(transform.position, 0f); }
-
-		internal bool IsLive { get { return enabled && !destroyed && gameObject.IsLive; } }
 
 		internal static float MaxAbs(float x, float y) { return Mathf.Max(Mathf.Abs(x), Mathf.Abs(y)); }
 	}
@@ -327,11 +273,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : BoxCollider
-	{
-		public bool convex { get; set; }
-	}
-
 	// ---- rigidbody ----
 
 	public class Rigidbody : Component
@@ -344,16 +285,7 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
-		/// Kept but ignored: there is no gravity.
-		public bool useGravity { get; set; } = true;
-		public bool detectCollisions { get; set; } = true;
 		public RigidbodyConstraints constraints { get; set; }
-
-		public bool freezeRotation
-		{
-			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
-		}
 
 		public Vector3 position
 		{
@@ -371,7 +303,6 @@ namespace UnityEngine
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
@@ -385,20 +316,6 @@ namespace UnityEngine
 				case ForceMode.VelocityChange: velocity += force; break;
 			}
 		}
-
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
-		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-		public void AddTorque(Vector3 torque, ForceMode mode)
-		{
-			if (isKinematic) return;
-			if (mode == ForceMode.Impulse || mode == ForceMode.VelocityChange) angularVelocity += torque / (mode == ForceMode.Impulse ? mass : 1f);
-			else angularVelocity += torque / (mode == ForceMode.Force ? mass : 1f) * Time.fixedDeltaTime;
-		}
-
-		public void Sleep() { }
-		public void WakeUp() { }
-		public bool IsSleeping() { return false; }
 
 		internal void Integrate(float dt)
 		{
@@ -442,50 +359,26 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-	}
-
-	public struct ContactPoint
-	{
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
-		public Collider thisCollider { get; internal set; }
-		public Collider otherCollider { get; internal set; }
 	}
 
 	/// What OnCollisionEnter/Stay/Exit receive: the other collider and its object.
 	public class Collision
 	{
-		internal Collision(Collider self, Collider other)
+		internal Collision(Collider other)
 		{
 			collider = other;
-			rigidbody = other.attachedRigidbody;
-			Rigidbody mine = self.attachedRigidbody;
-			relativeVelocity = (rigidbody != null ? rigidbody.velocity : Vector3.zero) - (mine != null ? mine.velocity : Vector3.zero);
-			Vector3 point = other.ClosestPoint(self.transform.position);
-			Vector3 normal = (self.transform.position - point).normalized;
-			contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other } };
 		}
 
 		public Collider collider { get; private set; }
-		public Rigidbody rigidbody { get; private set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Vector3 relativeVelocity { get; private set; }
-		public ContactPoint[] contacts { get; private set; }
-		public int contactCount { get { return contacts.Length; } }
-		public ContactPoint GetContact(int index) { return contacts[index]; }
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public static bool queriesHitTriggers { get; set; } = true;
 
 		static List<Collider> LiveColliders(int layerMask, bool forQuery = true)
@@ -521,33 +414,6 @@ namespace UnityEngine
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(origin, direction, maxDistance, layerMask).Length > 0;
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit[] hits = RaycastAll(origin, direction, maxDistance, layerMask);
-			hitInfo = hits.Length > 0 ? hits[0] : default(RaycastHit);
-			return hits.Length > 0;
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 		}
 
 		// ---- the simulation, driven by Engine ----
@@ -625,8 +491,8 @@ namespace UnityEngine
 			}
 			else
 			{
-				SendTo(contact.a, "OnCollision" + phase, new Collision(contact.a, contact.b));
-				SendTo(contact.b, "OnCollision" + phase, new Collision(contact.b, contact.a));
+				SendTo(contact.a, "OnCollision" + phase, new Collision(contact.b));
+				SendTo(contact.b, "OnCollision" + phase, new Collision(contact.a));
 			}
 		}
 

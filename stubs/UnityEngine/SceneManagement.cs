@@ -13,14 +13,12 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 
 		// A scene load in progress.
 		internal SceneManagement.SceneData scene;
 		internal Action build;
 		internal SceneManagement.LoadSceneMode mode;
-		internal int createdFrame;
 
 		internal void Complete()
 		{
@@ -52,12 +50,8 @@ namespace UnityEngine.SceneManagement
 
 		internal SceneData data { get { return SceneManager.Lookup(m_Handle); } }
 
-		public int handle { get { return m_Handle; } }
 		public string name { get { return data?.name; } }
-		public string path { get { return data == null ? "" : "Assets/Scenes/" + data.name + ".unity"; } }
 		public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
-		public bool isLoaded { get { return data != null && data.isLoaded; } }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 
 		public bool IsValid() { return SceneManager.IsListed(data); }
 
@@ -177,7 +171,6 @@ namespace UnityEngine.SceneManagement
 		// ---- queries ----
 
 		public static int sceneCount { get { return scenes.Count; } }
-		public static int sceneCountInBuildSettings { get { return registered.Count; } }
 
 		public static Scene GetSceneAt(int index)
 		{
@@ -221,19 +214,11 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			Registration registration = Find(sceneName);
 			if (registration == null) Debug.LogError(NotInBuild(sceneName));
-			else LoadNow(registration, mode);
-		}
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			Registration registration = Find(sceneBuildIndex);
-			if (registration == null) Debug.LogError(NotInBuild("build index " + sceneBuildIndex));
 			else LoadNow(registration, mode);
 		}
 
@@ -244,9 +229,6 @@ namespace UnityEngine.SceneManagement
 			scenes.Add(data);
 			Activate(data, registration.build, mode);
 		}
-
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
 
 		/// Throws ArgumentException for a scene that is not registered.
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -268,7 +250,7 @@ namespace UnityEngine.SceneManagement
 		{
 			SceneData data = NewScene(registration.name, registration.buildIndex);
 			scenes.Add(data);
-			var operation = new AsyncOperation { scene = data, build = registration.build, mode = mode, createdFrame = Time.frameCount };
+			var operation = new AsyncOperation { scene = data, build = registration.build, mode = mode };
 			pendingLoads.Add(operation);
 			return operation;
 		}
@@ -346,28 +328,6 @@ namespace UnityEngine.SceneManagement
 		public static bool UnloadScene(int sceneBuildIndex)
 		{
 			return UnloadData(scenes.FirstOrDefault(s => s.isLoaded && s.buildIndex == sceneBuildIndex), "with build index " + sceneBuildIndex);
-		}
-
-		public static bool UnloadScene(string sceneName)
-		{
-			return UnloadData(scenes.FirstOrDefault(s => s.isLoaded && s.name == sceneName), "'" + sceneName + "'");
-		}
-
-		public static bool UnloadScene(Scene scene)
-		{
-			return UnloadData(scenes.Contains(scene.data) ? scene.data : null, "'" + scene.name + "'");
-		}
-
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return Done(UnloadScene(sceneBuildIndex)); }
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return Done(UnloadScene(sceneName)); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return Done(UnloadScene(scene)); }
-
-		static AsyncOperation Done(bool unloaded)
-		{
-			if (!unloaded) return null;
-			var operation = new AsyncOperation();
-			operation.Complete();
-			return operation;
 		}
 	}
 }
