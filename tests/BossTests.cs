@@ -167,7 +167,7 @@ public class BossTests
         boss.AddComponent<CapsuleCollider>().center = Vector3.up;
         boss.AddComponent<HealthOrbDropper>();
         var enemy = boss.AddComponent<T>();
-        CombatTests.Emitters(enemy);
+        EnemyTests.Emitters(enemy);
         return enemy;
     }
 

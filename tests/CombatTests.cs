@@ -72,25 +72,8 @@ public class CombatTests
     {
         typeof(EnemyFreezeController).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         var prefab = Host.CreatePrefab("swarmer", "Swarmer");
-        prefab.AddComponent<Rigidbody>();
-        prefab.AddComponent<Animator>();
-        prefab.AddComponent<NavMeshAgent>();
-        prefab.AddComponent<AudioSource>();
-        prefab.AddComponent<AudioSource>();
-        prefab.AddComponent<SphereCollider>().radius = 0.5f;
-        prefab.AddComponent<HealthOrbDropper>();
-        var swarmer = prefab.AddComponent<Swarmer>();
-        swarmer.attackSounds = swarmer.deathSounds = swarmer.hitImpactSounds = new[] { new AudioClip("buzz") };
-        Host.SetField(swarmer, "durationToDestruction", 0.2f);
-        Emitters(swarmer);
+        Host.SetField(EnemyTests.AddEnemy<Swarmer>(prefab, 0f), "durationToDestruction", 0.2f);
         return prefab;
-    }
-
-    /// <summary>The hit sparks and death smoke every enemy plays.</summary>
-    public static void Emitters(Enemy enemy)
-    {
-        Host.SetField(enemy, "hitSparksEmitter", Scenes.Child(enemy.gameObject, "Sparks").AddComponent<ParticleSystem>());
-        Host.SetField(enemy, "deathSmokeEmitter", Scenes.Child(enemy.gameObject, "Smoke").AddComponent<ParticleSystem>());
     }
 
     static void SpawnPoint(string name, Vector3 position)

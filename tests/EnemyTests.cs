@@ -7,7 +7,7 @@ public class EnemyTests
 {
     /// <summary>An enemy as its prefab holds it: body, agent, animator, collider, two audio sources, a mesh,
     /// hit sparks and death smoke, a health orb dropper with its orb prefab, sounds and the death material.</summary>
-    public static T AddEnemy<T>(GameObject go) where T : Enemy
+    public static T AddEnemy<T>(GameObject go, float orbChance = 1f) where T : Enemy
     {
         var body = go.AddComponent<Rigidbody>();
         body.isKinematic = true;
@@ -26,11 +26,10 @@ public class EnemyTests
             orb.AddComponent<HealthOrb>();
         }
         Host.SetField(dropper, "healthOrbPrefab", orb);
-        Host.SetField(dropper, "chanceToSpawn", 1f);
+        Host.SetField(dropper, "chanceToSpawn", orbChance);
         var enemy = go.AddComponent<T>();
         Host.SetField(enemy, "hpOrbDropper", dropper);
-        Host.SetField(enemy, "hitSparksEmitter", Scenes.Child(go, "Hit Sparks").AddComponent<ParticleSystem>());
-        Host.SetField(enemy, "deathSmokeEmitter", Scenes.Child(go, "Death Smoke").AddComponent<ParticleSystem>());
+        Emitters(enemy);
         var clips = new[] { new AudioClip(go.name + " sound") };
         foreach (var field in new[] { "attackSounds", "deathSounds", "hitImpactSounds" }.Where(f => typeof(T).GetField(f) != null))
         {
@@ -38,6 +37,13 @@ public class EnemyTests
         }
         enemy.enemyDeathMat = new Material(new Shader("Enemy Death"));
         return enemy;
+    }
+
+    /// <summary>The hit sparks and death smoke every enemy plays.</summary>
+    public static void Emitters(Enemy enemy)
+    {
+        Host.SetField(enemy, "hitSparksEmitter", Scenes.Child(enemy.gameObject, "Hit Sparks").AddComponent<ParticleSystem>());
+        Host.SetField(enemy, "deathSmokeEmitter", Scenes.Child(enemy.gameObject, "Death Smoke").AddComponent<ParticleSystem>());
     }
 
     static Player Player => Object.FindObjectOfType<Player>();

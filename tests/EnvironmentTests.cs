@@ -30,7 +30,6 @@ public class EnvironmentTests
             DropsOrbs(flower, orb);
             flower.AddComponent<CuttableFlower>();
             swarmer = Kit.Swarmer(new Vector3(1, 0, 2));
-            DropsOrbs(swarmer.gameObject, orb);
         });
         var player = Object.FindObjectOfType<Player>();
         player.TakeHit(Scenes.Obj("Stinger", new Vector3(0, 0, -1)), 30);
@@ -195,19 +194,7 @@ public static class Kit
 
     public static Swarmer Swarmer(Vector3 at)
     {
-        var go = Scenes.Obj("Swarmer", at);
-        go.AddComponent<Rigidbody>().isKinematic = true;
-        go.AddComponent<Animator>();
-        go.AddComponent<NavMeshAgent>();
-        go.AddComponent<AudioSource>();
-        go.AddComponent<AudioSource>();
-        go.AddComponent<SphereCollider>().center = Vector3.up;
-        var swarmer = go.AddComponent<Swarmer>();
-        Host.SetField(swarmer, "hpOrbDropper", go.AddComponent<HealthOrbDropper>());
-        Host.SetField(swarmer, "hitSparksEmitter", go.AddComponent<ParticleSystem>());
-        Host.SetField(swarmer, "deathSmokeEmitter", go.AddComponent<ParticleSystem>());
-        swarmer.deathSounds = swarmer.hitImpactSounds = new[] { new AudioClip("buzz") };
-        return swarmer;
+        return EnemyTests.AddEnemy<Swarmer>(Scenes.Obj("Swarmer", at));
     }
 
     /// <summary>Puts the player there and steps a frame (or until the condition holds).</summary>

@@ -379,23 +379,8 @@ public class PlayerTests
     // A swarmer as a room holds it, made to stay where it is (it pursues no one).
     static Swarmer AddSwarmer(Vector3 at)
     {
-        var go = Scenes.Obj("Swarmer", at);
-        var body = go.AddComponent<Rigidbody>();
-        body.mass = 10;
-        body.drag = 5;
-        body.isKinematic = true;
-        go.AddComponent<NavMeshAgent>();
-        go.AddComponent<Animator>();
-        go.AddComponent<SphereCollider>();
-        go.AddComponent<AudioSource>();
-        go.AddComponent<AudioSource>();
-        var swarmer = go.AddComponent<Swarmer>();
-        Host.SetField(swarmer, "hitSparksEmitter", Scenes.Child(go, "Sparks").AddComponent<ParticleSystem>());
-        Host.SetField(swarmer, "deathSmokeEmitter", Scenes.Child(go, "Smoke").AddComponent<ParticleSystem>());
-        foreach (var sounds in new[] { "attackSounds", "deathSounds", "hitImpactSounds" })
-        {
-            Host.SetField(swarmer, sounds, new[] { new AudioClip(sounds) });
-        }
+        var swarmer = EnemyTests.AddEnemy<Swarmer>(Scenes.Obj("Swarmer", at), 0f);
+        swarmer.GetComponent<Rigidbody>().mass = 10;
         Host.SetField(swarmer, "maxDistPursue", 0f);
         return swarmer;
     }
