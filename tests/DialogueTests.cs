@@ -38,13 +38,13 @@ public class DialogueTests
             Assert.Equal(0, Time.timeScale);
             Assert.Equal("Hello, bee.", box.dialogue.text);
             Assert.True(box.characterName.text == "Ja" && box.characterName.enabled && box.characterPortrait.gameObject.activeSelf);
-            Press(KeyCode.E);
+            Kit.Press(KeyCode.E);
             Assert.Equal("<i>The queen sleeps.</i>", box.dialogue.text);
             Assert.False(box.characterName.enabled || box.characterPortrait.gameObject.activeSelf);
-            Press(KeyCode.E);
+            Kit.Press(KeyCode.E);
             Assert.Equal("Goodbye.", box.dialogue.text);
             Assert.True(box.characterName.enabled && box.characterPortrait.gameObject.activeSelf);
-            Press(KeyCode.E);
+            Kit.Press(KeyCode.E);
 
             Assert.False(box.transform.Find("Underlay").gameObject.activeSelf || player.CinematicActive);
             Assert.Equal(1, Time.timeScale);

@@ -170,7 +170,7 @@ public class PlayerTests
         Boot();
         var ui = Object.FindObjectOfType<NegativeConditionsUIController>();
         var first = GameObject.Find("First Negative Condition");
-        Press(KeyCode.Q);
+        Kit.Press(KeyCode.Q);
         Host.Step(Scenes.Frame);
         Assert.Equal(1, Time.timeScale);
 
@@ -179,7 +179,7 @@ public class PlayerTests
         Hits(3, 5);
         Steps(8);
         Assert.False(first.GetComponent<Button>().interactable);
-        Press(KeyCode.Q);
+        Kit.Press(KeyCode.Q);
         Host.Step(Scenes.Frame);
         Assert.Equal(0, Time.timeScale);
         Assert.True(InputManager.Instance.ModalUIOpen);
@@ -264,9 +264,9 @@ public class PlayerTests
             Host.Step(Scenes.Frame, 2);
             Assert.Same(chime, audio.GetComponent<AudioSource>().LastOneShot);
             Assert.True(player.CinematicActive);
-            Press(KeyCode.E);
+            Kit.Press(KeyCode.E);
             Assert.StartsWith(buff == RoyalJelly.RoyalJellyBuffs.BeeSense ? "Hive Mind!" : buff + "!", text.dialogue.text);
-            Scenes.StepUntil(() => { Press(KeyCode.E); return !jelly.activeSelf; }, 6);
+            Scenes.StepUntil(() => { Kit.Press(KeyCode.E); return !jelly.activeSelf; }, 6);
             Assert.False(jelly.activeSelf || player.CinematicActive);
             Assert.Equal(1, Time.timeScale);
         }
@@ -316,7 +316,7 @@ public class PlayerTests
         Assert.InRange(x, 3, 4);
         Click(0, new Vector3(10, 0, 0));
         Click(1, new Vector3(10, 0, 0));
-        Press(KeyCode.Space);
+        Kit.Press(KeyCode.Space);
         Steps(1.2f);
         Assert.Equal(x, player.transform.position.x);
         Assert.False(player.Dashing || player.StrongAttacking);
@@ -347,7 +347,7 @@ public class PlayerTests
         var start = player.transform.position;
         var forward = player.transform.forward;
         var right = player.transform.right;
-        Press(KeyCode.Space);
+        Kit.Press(KeyCode.Space);
         Host.SetAxis("Horizontal", right.x);
         Host.SetAxis("Vertical", right.z);
         Steps(0.5f);
@@ -396,12 +396,6 @@ public class PlayerTests
         return hitSwitch;
     }
 
-    static void Press(KeyCode key)
-    {
-        Host.SetKey(key, true);
-        Host.Step(Scenes.Frame);
-        Host.SetKey(key, false);
-    }
 
     // Vectors equal within the tolerance.
     class Near : System.Collections.Generic.IEqualityComparer<Vector3>

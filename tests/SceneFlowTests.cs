@@ -100,11 +100,11 @@ public class SceneFlowTests
         Assert.Contains(Host.Log, l => l.Contains("No player spawn point configured with name \"Nowhere\""));
         Assert.Equal(new Vector3(3, 0, 0), player.position);
 
-        Press(KeyCode.BackQuote);
+        Kit.Press(KeyCode.BackQuote);
         Host.TypeText("LoadScene " + Scenes.SecondRoom);
         Host.Step(Scenes.Frame);
-        Press(KeyCode.Return);
-        Press(KeyCode.Escape);
+        Kit.Press(KeyCode.Return);
+        Kit.Press(KeyCode.Escape);
         Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.SecondRoom && !fade.enabled));
         Assert.Equal(Vector3.zero, player.position);
     }
@@ -153,13 +153,5 @@ public class SceneFlowTests
             Assert.Equal(scene, SceneManager.GetActiveScene().name);
             Assert.Equal(1, SceneManager.sceneCount);
         }
-    }
-
-    static void Press(KeyCode key)
-    {
-        Host.SetKey(key, true);
-        Host.Step(Scenes.Frame);
-        Host.SetKey(key, false);
-        Host.Step(Scenes.Frame);
     }
 }

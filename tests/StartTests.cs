@@ -31,42 +31,34 @@ public class StartTests
     public void DebugConsoleRunsTypedCommands()
     {
         Scenes.Boot();
-        Press(KeyCode.BackQuote);
+        Kit.Press(KeyCode.BackQuote);
         Assert.Contains("Type help for info on usage.", Host.GuiLabels);
 
         Host.TypeText("WhereAmI");
         Host.Step(Scenes.Frame);
-        Press(KeyCode.Return);
+        Kit.Press(KeyCode.Return);
         Assert.Contains("Currently active scene: A2R1", Host.GuiLabels);
 
         Host.TypeText("Fly");
         Host.Step(Scenes.Frame);
-        Press(KeyCode.Return);
-        Press(KeyCode.UpArrow);
-        Press(KeyCode.Return);
+        Kit.Press(KeyCode.Return);
+        Kit.Press(KeyCode.UpArrow);
+        Kit.Press(KeyCode.Return);
         Assert.Equal(2, Host.GuiLabels.Count(l => l == "Error: no command found matching name 'Fly'"));
 
         // Gameplay input is off while the console is open; a room that doesn't exist is an error, not a switch.
         Host.SetAxis("Horizontal", 1);
         Host.TypeText("LoadScene Nowhere");
         Host.Step(Scenes.Frame);
-        Press(KeyCode.Return);
+        Kit.Press(KeyCode.Return);
         Assert.Contains("Switching to scene 'Nowhere'.", Host.GuiLabels);
         Assert.True(Scenes.StepUntil(() => Host.Log.Any(l => l.StartsWith("[Error]") && l.Contains("Nowhere"))));
         Host.SetAxis("Horizontal", 0);
         Assert.Equal(Vector3.zero, Object.FindObjectOfType<Player>().transform.position);
         Assert.Equal(Scenes.FirstRoom, SceneManager.GetActiveScene().name);
 
-        Press(KeyCode.Escape);
+        Kit.Press(KeyCode.Escape);
         Assert.Empty(Host.GuiLabels);
         Assert.False(InputManager.Instance.ModalUIOpen);
-    }
-
-    static void Press(KeyCode key)
-    {
-        Host.SetKey(key, true);
-        Host.Step(Scenes.Frame);
-        Host.SetKey(key, false);
-        Host.Step(Scenes.Frame);
     }
 }

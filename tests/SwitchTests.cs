@@ -42,13 +42,13 @@ public class SwitchTests
         var promptSprite = prompt.GetComponentInChildren<SpriteRenderer>();
         Assert.True(promptSprite.enabled);
         Assert.Same(keys, promptSprite.sprite);
-        Press(KeyCode.JoystickButton0);
+        Kit.Press(KeyCode.JoystickButton0);
         Assert.True(Playing(promptSound));
         Assert.False(promptSprite.enabled);
         Assert.Same(pad, promptSprite.sprite);
         promptSound.GetComponent<AudioSource>().Stop();
         Host.Step(Scenes.Frame, 40);
-        Press(KeyCode.E);
+        Kit.Press(KeyCode.E);
         Assert.False(promptSprite.enabled || Playing(promptSound)); // only once
 
         hit.DealDamage(1, Object.FindObjectOfType<Player>());
@@ -222,13 +222,5 @@ public class SwitchTests
     {
         Object.FindObjectOfType<Player>().transform.position = position;
         Host.Step(Scenes.Frame, 2);
-    }
-
-    public static void Press(KeyCode key)
-    {
-        Host.SetKey(key, true);
-        Host.Step(Scenes.Frame);
-        Host.SetKey(key, false);
-        Host.Step(Scenes.Frame);
     }
 }
