@@ -23,12 +23,15 @@ public class SceneFlowTests
         var buttons = opening.GetComponentsInChildren<Button>();
         var music = UnityEngine.Object.FindObjectOfType<SceneAudioController>().MusicAudioSource;
         Assert.Equal("Opening Theme", music.clip.name);
+        Assert.True(Scenes.StepUntil(() => ui("Renveto Logo").color.a > 0.5f));
+        Assert.True(music.volume > 0);
         foreach (var logo in new[] { "Renveto Logo", "Game Logo" })
         {
             Assert.True(Scenes.StepUntil(() => ui(logo).color.a == 1));
             Assert.True(Scenes.StepUntil(() => ui(logo).color.a == 0));
         }
         Assert.True(Scenes.StepUntil(() => buttons.All(b => b.interactable)));
+        Assert.Equal(0.5f, music.volume);
         Assert.Equal(1, ui("Text").color.a);
         Assert.Equal(1, opening.GetComponentInChildren<CanvasGroup>().alpha);
 

@@ -3,6 +3,7 @@ using UnityEngine;
 // Plays a scene's music and its chime. The first AudioSource on this object plays the music; the last one
 // plays the sounds (the music source too, if there is only one). A music change fades the old track out to
 // the fade-out threshold, then starts the new track and fades it in; with no new track the music just fades out.
+// A change to the track already playing fades it toward the new volume.
 public class SceneAudioController : MonoBehaviour
 {
     [SerializeField]
@@ -59,6 +60,14 @@ public class SceneAudioController : MonoBehaviour
         if (!changingMusic)
         {
             soundEffectAudioSource.PlayOneShot(clip, volume);
+            return;
+        }
+
+        if (!fadingOut && musicAudioSource.isPlaying && musicAudioSource.clip == clip)
+        {
+            // the track is already playing: keep it, fading toward the asked volume
+            nextTrackVolume = volume;
+            fadingIn = true;
             return;
         }
 
