@@ -48,7 +48,8 @@ public class EnemyTests
 
     static Player Player => Object.FindObjectOfType<Player>();
 
-    // J21: the swarmer idles, pursues in range, winds up, charges into the player, freezes, dies.
+    // J21: the swarmer idles, pursues in range, winds up, charges into the player again and again (the player
+    // backing off a step after each hit, one of which gains a condition and freezes enemies), freezes, dies.
     [Fact]
     public void SwarmerPursuesChargesAndDies()
     {
@@ -62,9 +63,12 @@ public class EnemyTests
         Assert.True(Scenes.StepUntil(() => animator.GetBool("Hover"), 5));
         Assert.True(Scenes.StepUntil(() => animator.GetBool("Attack"), 60));
         Assert.InRange(Vector3.Distance(swarmer.transform.position, Player.transform.position), 2.5f, 3.6f);
-        Assert.True(Scenes.StepUntil(() => Player.HitPoints < Player.MaxHitPoints, 30));
-        Assert.Equal(Player.MaxHitPoints - 10, Player.HitPoints);
-        Assert.True(Scenes.StepUntil(() => !animator.GetBool("Attack"), 30));
+        for (int hit = 1; hit <= 4; hit++)
+        {
+            Assert.True(Scenes.StepUntil(() => Player.HitPoints == Player.MaxHitPoints - 10 * hit, 300));
+            Assert.True(Scenes.StepUntil(() => !animator.GetBool("Attack"), 30));
+            Player.transform.position += new Vector3(0.7f, 0, -0.7f);
+        }
 
         Player.SetCinematicFlag(true);
         Assert.True(Scenes.StepUntil(() => swarmer.Frozen, 30));

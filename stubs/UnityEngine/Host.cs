@@ -35,7 +35,6 @@ namespace UnityEngine
 			GUI.Reset();
 			Physics.Reset();
 			LayerMask.Reset();
-			NavMesh.Reset();
 			Screen.Reset();
 			QualitySettings.Reset();
 			Log.Clear();

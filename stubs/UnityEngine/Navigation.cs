@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine: navigation with the Unity 5 names in namespace UnityEngine
 // (NavMeshAgent, NavMeshObstacle, NavMesh, NavMeshHit). The whole horizontal plane is walkable: an agent
-// walks its transform straight toward its destination at its speed (keeping its height, facing where it
-// goes) and stops at its stopping distance.
-using System.Collections.Generic;
+// walks its transform straight toward its destination at its speed, facing where it goes, at the height
+// it stood at when placed (its height on the flat navmesh).
 
 namespace UnityEngine
 {
@@ -16,13 +15,6 @@ namespace UnityEngine
 		public const int AllAreas = -1;
 
 		static readonly string[] builtinAreas = { "Walkable", "Not Walkable", "Jump" };
-		static readonly List<string> areas = new List<string>(builtinAreas);
-
-		internal static void Reset()
-		{
-			areas.Clear();
-			areas.AddRange(builtinAreas);
-		}
 
 		/// Everything is on the navmesh: the nearest point is the point itself.
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
@@ -31,14 +23,10 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// The built-in areas are Walkable 0, Not Walkable 1, Jump 2; other names get 3, 4, … on first use.
+		/// The built-in areas are Walkable 0, Not Walkable 1, Jump 2; any other name is -1.
 		public static int GetAreaFromName(string areaName)
 		{
-			int index = areas.IndexOf(areaName);
-			if (index >= 0) return index;
-			if (areas.Count >= 32) return -1;
-			areas.Add(areaName);
-			return areas.Count - 1;
+			return System.Array.IndexOf(builtinAreas, areaName);
 		}
 	}
 
@@ -50,11 +38,9 @@ namespace UnityEngine
 	{
 		Vector3 m_Destination;
 		bool m_HasPath;
+		float? m_Height;
 
 		public float speed { get; set; } = 3.5f;
-		public float stoppingDistance { get; set; }
-		public bool updatePosition { get; set; } = true;
-		public bool updateRotation { get; set; } = true;
 		public bool isStopped { get; set; }
 
 		public bool isOnNavMesh { get { return isActiveAndEnabled && gameObject.IsLive; } }
@@ -119,15 +105,17 @@ namespace UnityEngine
 
 		void Walk(float dt)
 		{
+			if (m_Height == null) m_Height = transform.position.y;
 			if (!m_HasPath || isStopped || dt <= 0f) return;
 			Vector3 position = transform.position;
+			position.y = m_Height.Value;
 			Vector3 toTarget = Flat(m_Destination - position);
 			float distance = toTarget.magnitude;
-			float step = Mathf.Min(speed * dt, distance - stoppingDistance);
+			float step = Mathf.Min(speed * dt, distance);
 			if (step <= 1E-6f) return;
 			Vector3 direction = toTarget / distance;
-			if (updatePosition) transform.position = position + direction * step;
-			if (updateRotation) transform.rotation = Quaternion.LookRotation(direction);
+			transform.position = position + direction * step;
+			transform.rotation = Quaternion.LookRotation(direction);
 		}
 	}
 }
