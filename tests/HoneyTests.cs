@@ -33,7 +33,7 @@ public class HoneyTests
             var stairs = Scenes.Obj("Stairs", new Vector3(-10, 0, 10));
             Host.SetField(stairs.AddComponent<StairTrigger>(), "endOfStairs", Scenes.Obj("Stairs End", new Vector3(-10, 0, 18)));
             gate = Scenes.Obj("Gate", new Vector3(-10, 0, 12)).AddComponent<Gate>();
-            gate.gameObject.AddComponent<Animation>();
+            gate.gameObject.AddComponent<Animation>().AddClip(new AnimationClip("Opening", 1), "Opening");
             gate.gameObject.AddComponent<NavMeshObstacle>();
             gate.gameObject.AddComponent<BoxCollider>();
             Host.SetField(gate, "persistState", false);

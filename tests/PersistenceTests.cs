@@ -14,7 +14,7 @@ public class PersistenceTests
         Scenes.Boot(() =>
         {
             var gate = Add("Gate", new Vector3(8, 0, 0), room).AddComponent<Gate>();
-            gate.gameObject.AddComponent<Animation>();
+            gate.gameObject.AddComponent<Animation>().AddClip(new AnimationClip("Opening", 1), "Opening");
             gate.gameObject.AddComponent<BoxCollider>();
             gate.gameObject.AddComponent<NavMeshObstacle>();
             Host.SetField(Add("Gate Trigger", default, room).AddComponent<OpenGateTrigger>(), "gate", gate);

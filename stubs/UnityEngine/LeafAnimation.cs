@@ -64,8 +64,6 @@ namespace UnityEngine
 		// Instantiate copies the fields as they are: a clone (another instance id) makes its own states first.
 		private int statesOwner;
 
-		public bool isPlaying { get; private set; }
-
 		// Not Unity: the name of the clip last given to Play, for a run to read back.
 		public string PlayingClipName { get; private set; }
 
@@ -74,11 +72,7 @@ namespace UnityEngine
 			get
 			{
 				AnimationState state;
-				if (!States.TryGetValue(name, out state))
-				{
-					state = new AnimationState { name = name, length = 1f };
-					states[name] = state;
-				}
+				States.TryGetValue(name, out state);
 				return state;
 			}
 		}
@@ -109,7 +103,6 @@ namespace UnityEngine
 		public bool Play(string animation)
 		{
 			PlayingClipName = animation;
-			isPlaying = true;
 			return true;
 		}
 	}
