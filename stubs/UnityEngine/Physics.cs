@@ -280,10 +280,8 @@ namespace UnityEngine
 		Vector3 pendingAcceleration;
 
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
 
@@ -332,13 +330,6 @@ namespace UnityEngine
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
 			velocity = v;
 			if (v != Vector3.zero) transform.position += v * dt;
-
-			Vector3 w = angularVelocity * Mathf.Clamp01(1f - angularDrag * dt);
-			if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
-			if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
-			if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
-			angularVelocity = w;
-			if (w.sqrMagnitude > 1E-12f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * transform.rotation;
 		}
 	}
 
@@ -379,9 +370,7 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 
-		public static bool queriesHitTriggers { get; set; } = true;
-
-		static List<Collider> LiveColliders(int layerMask, bool forQuery = true)
+		static List<Collider> LiveColliders(int layerMask)
 		{
 			var colliders = new List<Collider>();
 			foreach (GameObject go in Engine.LiveGameObjects())
@@ -389,7 +378,7 @@ namespace UnityEngine
 				if ((layerMask & (1 << go.layer)) == 0) continue;
 				foreach (Component c in go.components)
 				{
-					if (c is Collider collider && collider.enabled && !collider.destroyed && (!forQuery || queriesHitTriggers || !collider.isTrigger)) colliders.Add(collider);
+					if (c is Collider collider && collider.enabled && !collider.destroyed) colliders.Add(collider);
 				}
 			}
 			return colliders;
@@ -441,7 +430,7 @@ namespace UnityEngine
 
 		internal static void SendContactMessages()
 		{
-			List<Collider> colliders = LiveColliders(AllLayers, false);
+			List<Collider> colliders = LiveColliders(AllLayers);
 			var current = new Dictionary<(int, int), Contact>();
 			var shapes = colliders.Select(c => c.WorldShape()).ToList();
 			var bodies = colliders.Select(c => c.attachedRigidbody).ToList();
