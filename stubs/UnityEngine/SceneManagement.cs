@@ -13,7 +13,6 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
 
 		// A scene load in progress.
 		internal SceneManagement.SceneData scene;
@@ -24,7 +23,6 @@ namespace UnityEngine
 		{
 			progress = 1f;
 			isDone = true;
-			completed?.Invoke(this);
 		}
 	}
 }
@@ -87,9 +85,6 @@ namespace UnityEngine.SceneManagement
 		static SceneData untitled;      // holds objects made while no scene is loaded
 		static int nextHandle;
 
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
-
 		internal static void Reset()
 		{
 			registered.Clear();
@@ -99,8 +94,6 @@ namespace UnityEngine.SceneManagement
 			active = null;
 			dontDestroyOnLoad = null;
 			untitled = null;
-			sceneLoaded = null;
-			sceneUnloaded = null;
 		}
 
 		internal static void Register(string name, int buildIndex, Action build)
@@ -285,7 +278,6 @@ namespace UnityEngine.SceneManagement
 			if (active == null || !active.isLoaded || mode == LoadSceneMode.Single) active = data;
 			if (mode == LoadSceneMode.Single || scenes.Count(s => s.isLoaded) == 1) Time.LevelLoaded();
 			Engine.Build(data, build);
-			sceneLoaded?.Invoke(new Scene(data.handle), mode);
 		}
 
 		// ---- unloading ----
@@ -310,7 +302,6 @@ namespace UnityEngine.SceneManagement
 			scene.isLoaded = false;
 			scenes.Remove(scene);
 			if (active == scene) active = scenes.FirstOrDefault(s => s.isLoaded);
-			sceneUnloaded?.Invoke(new Scene(scene.handle));
 		}
 
 		static bool UnloadData(SceneData data, string what)
