@@ -8,8 +8,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
 
 		// The first enabled camera on an active object tagged "MainCamera", else the first enabled camera.
 		public static Camera main
@@ -43,7 +41,7 @@ namespace UnityEngine
 
 		private float HalfHeight
 		{
-			get { return orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180.0); }
+			get { return (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180.0); }
 		}
 
 		public Ray ScreenPointToRay(Vector3 position)
@@ -51,10 +49,6 @@ namespace UnityEngine
 			Transform t = transform;
 			float x = (position.x / Screen.width * 2f - 1f) * HalfHeight * Aspect;
 			float y = (position.y / Screen.height * 2f - 1f) * HalfHeight;
-			if (orthographic)
-			{
-				return new Ray(t.position + t.right * x + t.up * y, t.forward);
-			}
 			return new Ray(t.position, (t.forward + t.right * x + t.up * y).normalized);
 		}
 
@@ -63,7 +57,7 @@ namespace UnityEngine
 			Transform t = transform;
 			Vector3 d = position - t.position;
 			float depth = Vector3.Dot(d, t.forward);
-			float scale = orthographic ? HalfHeight : depth * HalfHeight;
+			float scale = depth * HalfHeight;
 			float x = Vector3.Dot(d, t.right) / (scale * Aspect);
 			float y = Vector3.Dot(d, t.up) / scale;
 			return new Vector3((x + 1f) * 0.5f * Screen.width, (y + 1f) * 0.5f * Screen.height, depth);
