@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Time. The host gives each frame's length (Host.Step); deltaTime is
-// that length times timeScale, realtimeSinceStartup and the unscaled values are not scaled.
+// that length times timeScale, realtimeSinceStartup and unscaledDeltaTime are not scaled.
 namespace UnityEngine
 {
 	public static class Time
@@ -10,7 +10,6 @@ namespace UnityEngine
 
 		public static float time { get; private set; }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; } }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
@@ -24,7 +23,6 @@ namespace UnityEngine
 			levelLoadTime = 0f;
 			inFixedStep = false;
 			time = 0f;
-			unscaledTime = 0f;
 			unscaledDeltaTime = 0f;
 			fixedDeltaTime = 0.02f;
 			timeScale = 1f;
@@ -36,7 +34,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = hostDeltaTime;
-			unscaledTime += hostDeltaTime;
 			realtimeSinceStartup += hostDeltaTime;
 			frameDeltaTime = hostDeltaTime * timeScale;
 			time += frameDeltaTime;
