@@ -1,16 +1,7 @@
-// Stand-in for Unity's UnityEngine.Assertions (Assert, AssertionException).
+// Stand-in for Unity's UnityEngine.Assertions (Assert).
 // The game only names Assert in an alias, so Assert has no checks.
-using System;
-
 namespace UnityEngine.Assertions
 {
-	public class AssertionException : Exception
-	{
-		public AssertionException(string message) : base(message)
-		{
-		}
-	}
-
 	public static class Assert
 	{
 	}
