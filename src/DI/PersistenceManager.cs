@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Keeps state in memory for as long as the game runs, so it survives scene switches.
-/// Global keys are used as they are; scene keys are prefixed with "scene name/",
-/// object keys with "scene name/object name/".
+/// Global keys are used as they are; object keys are prefixed with "scene name/object name/".
 /// </summary>
 [RSG.LazySingleton(typeof(IPersistenceManager))]
 public class PersistenceManager : IPersistenceManager {
@@ -23,10 +21,6 @@ public class PersistenceManager : IPersistenceManager {
 
 	public void RecordEntryGlobal<T>(string key, T value) {
 		entries[key] = value;
-	}
-
-	public void RecordEntryInScene<T>(string key, T value) {
-		entries[SceneManager.GetActiveScene().name + "/" + key] = value;
 	}
 
 	public bool TryGetEntryForObject<T>(string key, GameObject gameObject, out T value) {
