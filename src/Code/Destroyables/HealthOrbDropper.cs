@@ -1,25 +1,17 @@
 using UnityEngine;
 
-// Drops health orbs, by chance, from a killed enemy or a cut flower.
+// Drops a health orb, by chance, from a killed enemy or a cut flower.
 public class HealthOrbDropper : MonoBehaviour
 {
 	[Tooltip("The health orb prefab to drop.")]
 	[SerializeField]
 	private GameObject healthOrbPrefab;
 
-	[Tooltip("The chance that orbs are dropped."), Range(0.0f, 1.0f)]
+	[Tooltip("The chance that an orb is dropped."), Range(0.0f, 1.0f)]
 	[SerializeField]
 	private float chanceToSpawn = 0.5f;
 
-	[Tooltip("How many orbs are dropped at once.")]
-	[SerializeField]
-	private int numberOfOrbs = 1;
-
-	[Tooltip("The impulse given to an orb that has a Rigidbody.")]
-	[SerializeField]
-	private float throwForce = 3f;
-
-	[Tooltip("How far along the throw direction an orb without a Rigidbody is placed.")]
+	[Tooltip("How far along the given direction the orb is placed.")]
 	[SerializeField]
 	private float dropDistance = 0.5f;
 
@@ -27,19 +19,7 @@ public class HealthOrbDropper : MonoBehaviour
 	{
 		if (Random.value < chanceToSpawn)
 		{
-			for (int i = 0; i < numberOfOrbs; i++)
-			{
-				GameObject orb = (GameObject)Instantiate(healthOrbPrefab, transform.position, Quaternion.identity);
-				Rigidbody orbRigidbody = orb.GetComponent<Rigidbody>();
-				if (orbRigidbody != null)
-				{
-					orbRigidbody.AddForce(direction * throwForce, ForceMode.Impulse);
-				}
-				else
-				{
-					orb.transform.position += direction * dropDistance;
-				}
-			}
+			Instantiate(healthOrbPrefab, transform.position + direction * dropDistance, Quaternion.identity);
 		}
 	}
 }
