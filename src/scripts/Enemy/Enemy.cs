@@ -191,7 +191,10 @@ public abstract class Enemy : MonoBehaviour, IHittable
         }
 
         GuiltController.RegisterEnemyDeath();
-        if (lastAttacker is Player) ((Player)lastAttacker).RegisterKill();
+        if (lastAttacker is Player)
+        {
+            ((Player)lastAttacker).RegisterKill();
+        }
     }
 
     // Resume time after 'seconds' seconds. NOTE: the enemy will still count down even in the freeze.
