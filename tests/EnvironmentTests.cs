@@ -215,4 +215,15 @@ public static class Kit
         Host.SetKey(key, false);
         Host.Step(Scenes.Frame);
     }
+
+    /// <summary>Holds a virtual button, or an axis at the value, for a frame, then lets go for a frame.</summary>
+    public static void Press(string input, float axis = 0)
+    {
+        Host.SetButton(input, axis == 0);
+        Host.SetAxis(input, axis);
+        Host.Step(Scenes.Frame);
+        Host.SetButton(input, false);
+        Host.SetAxis(input, 0);
+        Host.Step(Scenes.Frame);
+    }
 }

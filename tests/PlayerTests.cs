@@ -161,15 +161,16 @@ public class PlayerTests
         Assert.Equal(0.95f, player.GetCreepinessValue(), 3);
     }
 
-    // J13: the heal button (only with a condition) pauses the game with the conditions' buttons to choose from;
-    // submitting the chosen one removes its condition, plays the healing sound and unpauses. The freed slot shows
-    // the next condition in turn (panic).
+    // J13: the heal button (only with a condition) pauses the game with the conditions' buttons to choose from,
+    // the first selected; an axis press chooses the second, submitting it removes its condition, plays the healing
+    // sound and unpauses. The freed slot shows the next condition in turn (panic).
     [Fact]
     public void HealsAChosenConditionFromTheConditionsUI()
     {
-        Boot();
+        Boot(() => AddSwarmer(new Vector3(8, 0, 8)));
         var ui = Object.FindObjectOfType<NegativeConditionsUIController>();
         var first = GameObject.Find("First Negative Condition");
+        var second = GameObject.Find("Second Negative Condition");
         Kit.Press(KeyCode.Q);
         Host.Step(Scenes.Frame);
         Assert.Equal(1, Time.timeScale);
@@ -186,18 +187,18 @@ public class PlayerTests
         Assert.Same(first, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
         Assert.True(first.GetComponent<Button>().interactable);
 
-        Host.SetButton("Submit", true);
-        Host.Step(Scenes.Frame);
-        Host.SetButton("Submit", false);
-        Assert.Equal(ui.defaultSprite, first.GetComponent<Image>().sprite);
+        Kit.Press("Vertical", -1);
+        Assert.Same(second, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+        Kit.Press("Submit");
+        Assert.Equal(new[] { ui.brokenLegSprite, ui.defaultSprite }, new[] { first, second }.Select(b => b.GetComponent<Image>().sprite));
         Assert.Equal(0.4f, player.GetCreepinessValue(), 3);
         var audio = ui.GetComponent<AudioSource>();
         Assert.True(audio.isPlaying && audio.clip == ui.healingSound);
         Assert.Equal(1, Time.timeScale);
-        Assert.False(InputManager.Instance.ModalUIOpen || first.GetComponent<Button>().interactable);
+        Assert.False(InputManager.Instance.ModalUIOpen || second.GetComponent<Button>().interactable);
 
         Hits(3, 5);
-        Assert.Equal(ui.panicSprite, first.GetComponent<Image>().sprite);
+        Assert.Equal(ui.panicSprite, second.GetComponent<Image>().sprite);
         Assert.Equal(0.975f, player.GetCreepinessValue(), 3);
     }
 
