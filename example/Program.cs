@@ -4,8 +4,9 @@ using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// The start: plays the engine's part. Registers the game's scenes, loads the first one, then reads the
-// player's input as lines on standard input, one frame being 1/30 s:
+// The start: plays the engine's part. Registers the game's scenes, loads the first one (the Opening, or the
+// scene named by the first argument, as the editor plays the open scene), then reads the player's input as
+// lines on standard input, one frame being 1/30 s:
 //   key <KeyCode> [frames]        hold a key for N frames (default 1), then release it (one more frame)
 //   mouse <button> [frames]       hold a mouse button (0 left, 1 right, 2 middle)
 //   button <name> [frames]        hold a virtual button (e.g. Submit)
@@ -15,15 +16,16 @@ using UnityEngine.SceneManagement;
 //   wait <frames>                 step frames
 //   # ...                         a comment
 // After each line it prints "[state] scene=... player=(x, y, z) hp=hp/max", and "[gui] ..." for each label
-// the game's GUI (the debug console) newly shows. The game's log goes to standard output too.
+// the game's GUI (the debug console) newly shows; while frames step, "[text] ..." for each UI text newly shown.
+// The game's log goes to standard output too.
 // At the end of input (or when the game quits) it stops.
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] arguments)
     {
         Host.Reset();
         Scenes.RegisterAll();
-        SceneManager.LoadScene("Opening");
+        SceneManager.LoadScene(arguments.Length > 0 ? arguments[0] : "Opening");
 
         string line;
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
@@ -55,10 +57,10 @@ public static class Program
                     break;
                 case "type":
                     Host.TypeText(rest);
-                    Host.Step(Scenes.Frame);
+                    Step(1);
                     break;
                 case "wait":
-                    Host.Step(Scenes.Frame, Frames(0));
+                    Step(Frames(0));
                     break;
                 default:
                     if (!words[0].StartsWith("#"))
@@ -81,9 +83,30 @@ public static class Program
     static void Hold(Action press, Action release, int frames)
     {
         press();
-        Host.Step(Scenes.Frame, frames);
+        Step(frames);
         release();
-        Host.Step(Scenes.Frame);
+        Step(1);
+    }
+
+    static HashSet<string> texts = new HashSet<string>();
+
+    // Steps frames until the game quits, printing "[text] ..." for each UI text that newly shows (opaque, active).
+    static void Step(int frames)
+    {
+        for (int i = 0; i < frames && !Host.QuitRequested; i++)
+        {
+            Host.Step(Scenes.Frame);
+            var now = new HashSet<string>();
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+            {
+                if (text.color.a >= 1 && text.CrossFadeTarget > 0 && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.text)) now.Add(text.text);
+            }
+            foreach (var text in now)
+            {
+                if (!texts.Contains(text)) Console.WriteLine("[text] " + text);
+            }
+            texts = now;
+        }
     }
 
     static string State()

@@ -8,7 +8,8 @@ using UnityStandardAssets.ImageEffects;
 /// <summary>
 /// The game's scenes, built the way the engine would load them: GameObjects holding the game's real
 /// components, with the child names and serialized fields the scene files would give them.
-/// Build indices: 0 Opening, 1 MainMenu, 2 Shared, 3 A2R1 (the first room), 4 A2R2.
+/// Build indices: 0 Opening, 1 MainMenu, 2 Shared, 3 A2R1 (the first room), 4 A2R2, 5 PrototypeEndScene (the
+/// closing credits).
 /// </summary>
 public static class Scenes
 {
@@ -24,6 +25,7 @@ public static class Scenes
         Host.RegisterScene(SplitSceneManager.sharedSceneName, 2, Shared);
         Host.RegisterScene(FirstRoom, FirstRoomIndex, () => Room1(firstRoomExtras));
         Host.RegisterScene(SecondRoom, SecondRoomIndex, () => Room2(secondRoomExtras));
+        Host.RegisterScene("PrototypeEndScene", 5, Closing);
     }
 
     /// <summary>For tests: a fresh engine, Shared loaded alone, frames stepped until the first room is in.</summary>
@@ -73,15 +75,20 @@ public static class Scenes
         Host.SetField(opening, "fadeOutSpeed", 1f);
     }
 
+    /// <summary>The main menu: Play (selected first) and Exit buttons.</summary>
     public static void MainMenu()
     {
-        AddManagers();
+        var events = AddManagers();
         var menu = Obj("Main Menu");
-        Child(menu, "Play button").AddComponent<Button>();
-        menu.AddComponent<MainMenu>();
+        var play = Child(menu, "Play button").AddComponent<Button>();
+        var exit = Child(menu, "Exit button").AddComponent<Button>();
+        var mainMenu = menu.AddComponent<MainMenu>();
+        play.onClick.AddListener(mainMenu.PlayClicked);
+        exit.onClick.AddListener(mainMenu.ExitClicked);
+        events.firstSelectedGameObject = play.gameObject;
     }
 
-    /// <summary>The closing credits (not in the build list: a run registers it), three credits, the notice second.</summary>
+    /// <summary>The closing credits (EndGameTrigger's PrototypeEndScene), three credits, the notice second.</summary>
     public static void Closing()
     {
         AddManagers();
@@ -167,15 +174,15 @@ public static class Scenes
         return go;
     }
 
-    /// <summary>InputManager and SceneAudioController (with its music source): every scene that plays has them.</summary>
-    public static void AddManagers()
+    /// <summary>InputManager, SceneAudioController (with its music source and chime) and the EventSystem: every
+    /// scene that plays has them.</summary>
+    public static EventSystem AddManagers()
     {
         Obj("Input Manager").AddComponent<InputManager>();
         var audio = Obj("Scene Audio");
         audio.AddComponent<AudioSource>();
-        audio.AddComponent<SceneAudioController>();
-        var events = Obj("EventSystem");
-        events.AddComponent<EventSystem>();
+        Host.SetField(audio.AddComponent<SceneAudioController>(), "chimeSound", new AudioClip("chime"));
+        return Obj("EventSystem").AddComponent<EventSystem>();
     }
 
     public static GameObject AddPlayer()

@@ -252,9 +252,7 @@ public class PlayerTests
                 Host.SetField(go.AddComponent<RoyalJelly>(), "royalJellyBuff", buff);
             }
         });
-        var chime = new AudioClip("chime");
         var audio = Object.FindObjectOfType<SceneAudioController>();
-        Host.SetField(audio, "chimeSound", chime);
         var text = Object.FindObjectOfType<TextBox>();
         float walked = Walk();
 
@@ -263,7 +261,7 @@ public class PlayerTests
             var jelly = GameObject.Find("Royal Jelly " + buff);
             player.transform.position = jelly.transform.position;
             Host.Step(Scenes.Frame, 2);
-            Assert.Same(chime, audio.GetComponent<AudioSource>().LastOneShot);
+            Assert.Equal("chime", audio.GetComponent<AudioSource>().LastOneShot.name);
             Assert.True(player.CinematicActive);
             Kit.Press(KeyCode.E);
             Assert.StartsWith(buff == RoyalJelly.RoyalJellyBuffs.BeeSense ? "Hive Mind!" : buff + "!", text.dialogue.text);

@@ -48,7 +48,8 @@ public class SceneFlowTests
         Assert.Equal(0, music.volume);
     }
 
-    // J2: Play disables its button and loads Shared (which boots the first room); Exit quits.
+    // J2: the menu opens on Play; an axis press chooses Exit, whose Submit quits; back on Play, Submit disables it
+    // and loads Shared (which boots the first room).
     [Fact]
     public void MainMenuPlaysAndExits()
     {
@@ -56,12 +57,14 @@ public class SceneFlowTests
         Scenes.RegisterAll();
         SceneManager.LoadScene("MainMenu");
         Host.Step(Scenes.Frame);
-        var menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
-        var play = menu.GetComponentInChildren<Button>();
-        menu.ExitClicked();
+        var play = GameObject.Find("Play button");
+        Assert.Same(play, EventSystem.current.currentSelectedGameObject);
+        Kit.Press("Vertical", -1);
+        Kit.Press("Submit");
         Assert.True(Host.QuitRequested);
-        menu.PlayClicked();
-        Assert.False(play.interactable);
+        Kit.Press("Vertical", 1);
+        Kit.Press("Submit");
+        Assert.False(play.GetComponent<Button>().interactable);
         Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.FirstRoom));
     }
 
@@ -114,8 +117,8 @@ public class SceneFlowTests
     public void ClosingShowsCreditsThenQuits()
     {
         Host.Reset();
-        Host.RegisterScene("Closing", 5, Scenes.Closing);
-        SceneManager.LoadScene("Closing");
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("PrototypeEndScene");
         Host.Step(Scenes.Frame);
         var closing = UnityEngine.Object.FindObjectOfType<ClosingController>();
         Func<string, Graphic> ui = name => closing.GetComponentsInChildren<Graphic>().Single(g => g.name == name);
@@ -147,7 +150,6 @@ public class SceneFlowTests
                 trigger = (Trigger)Scenes.Obj("Exit").AddComponent(type);
                 if (trigger is LoadSceneTrigger) Host.SetField(trigger, "sceneToLoad", "MainMenu");
             });
-            Host.RegisterScene("PrototypeEndScene", 5, Scenes.Closing);
             trigger.Activate(null);
             Host.Step(Scenes.Frame);
             Assert.Equal(scene, SceneManager.GetActiveScene().name);
