@@ -32,10 +32,7 @@ public class HoneyTests
             platform.AddComponent<FloatingPlatform>();
             var stairs = Scenes.Obj("Stairs", new Vector3(-10, 0, 10));
             Host.SetField(stairs.AddComponent<StairTrigger>(), "endOfStairs", Scenes.Obj("Stairs End", new Vector3(-10, 0, 18)));
-            gate = Scenes.Obj("Gate", new Vector3(-10, 0, 12)).AddComponent<Gate>();
-            gate.gameObject.AddComponent<Animation>().AddClip(new AnimationClip("Opening", 1), "Opening");
-            gate.gameObject.AddComponent<NavMeshObstacle>();
-            gate.gameObject.AddComponent<BoxCollider>();
+            gate = SwitchTests.AddGate(new Vector3(-10, 0, 12));
             Host.SetField(gate, "persistState", false);
             Host.SetField(Scenes.Child(stairs, "Gate Trigger").AddComponent<OpenGateTrigger>(), "gate", gate);
             Kit.Switch(new Vector3(-6, 0, 0), Scenes.Obj("Lower Honey").AddComponent<AlterHoneyPoolsTrigger>());

@@ -13,10 +13,8 @@ public class PersistenceTests
         RemoteTrigger remote = null;
         Scenes.Boot(() =>
         {
-            var gate = Add("Gate", new Vector3(8, 0, 0), room).AddComponent<Gate>();
-            gate.gameObject.AddComponent<Animation>().AddClip(new AnimationClip("Opening", 1), "Opening");
-            gate.gameObject.AddComponent<BoxCollider>();
-            gate.gameObject.AddComponent<NavMeshObstacle>();
+            var gate = SwitchTests.AddGate(new Vector3(8, 0, 0));
+            room["Gate"] = gate.gameObject;
             Host.SetField(Add("Gate Trigger", default, room).AddComponent<OpenGateTrigger>(), "gate", gate);
             var once = Switch<CollisionEnterSwitch>("Gate Switch", new Vector3(-8, 0, 0), room, Destroys("Crate", true, room), room["Gate Trigger"].GetComponent<Trigger>());
             Host.SetField(once, "canOnlyTriggerOnce", true);
