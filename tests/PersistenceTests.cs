@@ -19,7 +19,9 @@ public class PersistenceTests
             var once = Switch<CollisionEnterSwitch>("Gate Switch", new Vector3(-8, 0, 0), room, Destroys("Crate", true, room), room["Gate Trigger"].GetComponent<Trigger>());
             Host.SetField(once, "canOnlyTriggerOnce", true);
             once.ableToTurnInactive = true;
-            Host.SetField(Switch<CollisionEnterSwitch>("Lamp Switch", new Vector3(-8, 0, -8), room, Destroys("Lamp", false, room)), "persistState", true);
+            var lampSwitch = Switch<CollisionEnterSwitch>("Lamp Switch", new Vector3(-8, 0, -8), room, Destroys("Lamp", false, room));
+            Host.SetField(lampSwitch, "persistState", true);
+            Host.SetField(lampSwitch, "canOnlyTriggerOnce", true);
             Host.SetField(Switch<RemoteSwitch>("Remote Switch", new Vector3(-15, 0, 15), room, Destroys("Wall", false, room)), "id", "wall");
             Destroys("Wave Marker", false, room);
             Destroys("End Marker", false, room);
@@ -56,6 +58,12 @@ public class PersistenceTests
         }
         Assert.True(room["Wave Marker"].activeSelf && room["End Marker"].activeSelf);
         Assert.Equal(new HashSet<string> { Scenes.FirstRoom, Scenes.SecondRoom }, Object.FindObjectOfType<MapController>().VisitedRooms);
+
+        // A new game in the same session (Shared loaded again) keeps the rooms visited.
+        SceneManager.LoadScene("Shared");
+        Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.FirstRoom));
+        Host.Step(Scenes.Frame);
+        Assert.Contains(Scenes.SecondRoom, Object.FindObjectOfType<MapController>().VisitedRooms);
     }
 
     static GameObject Add(string name, Vector3 position, Dictionary<string, GameObject> room)

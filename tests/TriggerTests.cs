@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -106,51 +105,54 @@ public class TriggerTests
         Assert.True(Scenes.StepUntil(() => !player.CinematicActive, 35));
     }
 
-    // J37: a key picked up counts on the HUD and adds guilt; keyholes show their keys, and the fifth starts the cutscene.
+    // J37: a key picked up counts on the HUD and adds guilt; keyholes show their keys, and the fifth starts the cutscene
+    // (again in a new game).
     [Fact]
     public void KeysCountAndTheFifthKeyholeEndsJa()
     {
-        typeof(CheckIfJaShouldDieTrigger).GetField("turnOff", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        var keys = new GameObject[5];
-        CheckIfJaShouldDieTrigger check = null;
-        IncrementKeyCounterTrigger counter = null;
-        Scenes.Boot(() =>
+        for (int game = 0; game < 2; game++)
         {
-            counter = Add<IncrementKeyCounterTrigger>();
-            Switch<CollisionEnterSwitch>(new Vector3(-5, 0, 0), counter);
-            check = Add<CheckIfJaShouldDieTrigger>();
-            check.jaDeathCutscene = Add<CutsceneTrigger>();
-            Host.SetField(check.jaDeathCutscene, "cutsceneConfigJSON", new TextAsset("{\"Sequence\":[{\"Type\":\"Pause\",\"Duration\":5}]}"));
-            check.jaIsDeadRemoteTrigger = Add<RemoteTrigger>();
-            Host.SetField(check.jaIsDeadRemoteTrigger, "id", "JaIsDead");
-            var holes = new KeyholeTrigger[5];
+            var keys = new GameObject[5];
+            CheckIfJaShouldDieTrigger check = null;
+            IncrementKeyCounterTrigger counter = null;
+            Scenes.Boot(() =>
+            {
+                counter = Add<IncrementKeyCounterTrigger>();
+                Switch<CollisionEnterSwitch>(new Vector3(-5, 0, 0), counter);
+                check = Add<CheckIfJaShouldDieTrigger>();
+                check.jaDeathCutscene = Add<CutsceneTrigger>();
+                Host.SetField(check.jaDeathCutscene, "cutsceneConfigJSON", new TextAsset("{\"Sequence\":[{\"Type\":\"Pause\",\"Duration\":5}]}"));
+                check.jaIsDeadRemoteTrigger = Add<RemoteTrigger>();
+                Host.SetField(check.jaIsDeadRemoteTrigger, "id", "JaIsDead");
+                var holes = new KeyholeTrigger[5];
+                for (int i = 0; i < 5; i++)
+                {
+                    holes[i] = Add<KeyholeTrigger>();
+                    holes[i].cutsceneCheck = check;
+                    holes[i].spawnPrefabTrigger = Add<SpawnPrefabTrigger>();
+                    holes[i].spawnPrefabTrigger.objectToSpawn = keys[i] = Scenes.Obj("Key " + i);
+                    keys[i].SetActive(false);
+                    Switch<CollisionEnterSwitch>(new Vector3(3 * i - 6, 0, 5), holes[i]);
+                }
+                check.keyOne = holes[0]; check.keyTwo = holes[1]; check.keyThree = holes[2]; check.keyFour = holes[3]; check.keyFive = holes[4];
+            });
+            var hud = Object.FindObjectOfType<KeyUIController>();
+            Assert.False(hud.GetComponent<Image>().enabled);
+
+            Walk(new Vector3(-5, 0, 0));
+            Assert.Equal("1/5", hud.GetComponentInChildren<Text>().text);
+            Assert.True(hud.GetComponent<Image>().enabled);
+            Assert.Equal(5, counter.GuiltController.Guilt);
+
             for (int i = 0; i < 5; i++)
             {
-                holes[i] = Add<KeyholeTrigger>();
-                holes[i].cutsceneCheck = check;
-                holes[i].spawnPrefabTrigger = Add<SpawnPrefabTrigger>();
-                holes[i].spawnPrefabTrigger.objectToSpawn = keys[i] = Scenes.Obj("Key " + i);
-                keys[i].SetActive(false);
-                Switch<CollisionEnterSwitch>(new Vector3(3 * i - 6, 0, 5), holes[i]);
+                Assert.False(check.jaDeathCutscene.IsActive || keys[i].activeSelf);
+                Walk(new Vector3(3 * i - 6, 0, 5));
+                Assert.True(keys[i].activeSelf);
             }
-            check.keyOne = holes[0]; check.keyTwo = holes[1]; check.keyThree = holes[2]; check.keyFour = holes[3]; check.keyFive = holes[4];
-        });
-        var hud = Object.FindObjectOfType<KeyUIController>();
-        Assert.False(hud.GetComponent<Image>().enabled);
-
-        Walk(new Vector3(-5, 0, 0));
-        Assert.Equal("1/5", hud.GetComponentInChildren<Text>().text);
-        Assert.True(hud.GetComponent<Image>().enabled);
-        Assert.Equal(5, counter.GuiltController.Guilt);
-
-        for (int i = 0; i < 5; i++)
-        {
-            Assert.False(check.jaDeathCutscene.IsActive || keys[i].activeSelf);
-            Walk(new Vector3(3 * i - 6, 0, 5));
-            Assert.True(keys[i].activeSelf);
+            Assert.True(check.jaDeathCutscene.IsActive && check.jaIsDeadRemoteTrigger.IsActive);
+            Assert.True(Object.FindObjectOfType<Player>().CinematicActive);
         }
-        Assert.True(check.jaDeathCutscene.IsActive && check.jaIsDeadRemoteTrigger.IsActive);
-        Assert.True(Object.FindObjectOfType<Player>().CinematicActive);
     }
 
     // J38: the dodge tutorial's gate ticks open until its timer ends; the dais takes the player on once all keys are placed.

@@ -63,6 +63,13 @@ public class MapController : MonoBehaviour
     {
         App.ResolveDependencies(this);
 
+        // Carry on from the rooms visited so far
+        HashSet<string> rooms;
+        if (PersistenceManager.TryGetEntry<HashSet<string>>("RoomsVisited", out rooms))
+        {
+            visitedRooms = rooms;
+        }
+
         // Subscribe to the SplitSceneManager's SceneChanged event
         SplitSceneManager.SceneChanged += SplitSceneManager_SceneChanged;
 

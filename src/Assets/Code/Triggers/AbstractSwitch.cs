@@ -65,6 +65,7 @@ public abstract class AbstractSwitch : MonoBehaviour
         {
             if (PersistenceManager.TryGetEntryForObject<bool>("Switch", gameObject, out bool state))
             {
+                Enabled = true;
                 if (state)
                 {
                     Activate();

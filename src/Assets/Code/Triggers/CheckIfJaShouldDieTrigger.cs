@@ -11,7 +11,7 @@ public class CheckIfJaShouldDieTrigger : Trigger
     public KeyholeTrigger keyFive;
     public RemoteTrigger jaIsDeadRemoteTrigger;
 
-    static bool turnOff = false;
+    bool turnOff = false;
 
     public override bool IsActive => false;
 
