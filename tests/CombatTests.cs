@@ -23,8 +23,8 @@ public class CombatTests
             Encounter("{Waves:[{Triggers:[{Type:'StartImmediately'}],EnemySpawnEvents:[{EnemyType:'swarmer',SpawnPoint:'Spawn A'}]},"
                 + "{Triggers:[{Type:'CollisionEnter',Collider:'Arena Entry'}],EnemySpawnEvents:[{EnemyType:'swarmer',SpawnPoint:'Spawn B'}],ObjectsToActivate:['Close Gate']},"
                 + "{Triggers:[{Type:'PreviousWaveComplete',MinimumEnemiesDefeated:1}],EnemySpawnEvents:[{EnemyType:'swarmer',SpawnPoint:'Spawn A'}]},"
-                + "{Triggers:[{Type:'EnemiesRemaining',EnemiesRemainingToTriggerAt:0}]},"
-                + "{Triggers:[{Type:'Timer',Time:1}],EnemySpawnEvents:[{EnemyType:'swarmer',SpawnPoint:'Spawn B'}]}],"
+                + "{Triggers:[{Type:'EnemiesRemaining',EnemiesRemainingToTriggerAt:1}]},"
+                + "{Triggers:[{Type:'Timer',Time:1}],EnemySpawnEvents:[{EnemyType:'swarmer',SpawnPoint:'Spawn B'}]},{}],"
                 + "TriggersOnAllEnemiesDefeated:['Open Gate']}");
         });
         var player = Object.FindObjectOfType<Player>();

@@ -48,7 +48,7 @@ public class CombatWave
 	{
 		this.EnemiesDefeated = 0;
 
-		this.triggers = data.Triggers;
+		this.triggers = data.Triggers ?? Enumerable.Empty<ICombatWaveTrigger>();
 		
 		if (data.EnemySpawnEvents != null)
 		{

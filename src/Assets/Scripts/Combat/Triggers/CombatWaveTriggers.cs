@@ -64,7 +64,7 @@ public class EnemiesRemainingTrigger : ICombatWaveTrigger {
     public bool Check(CombatWave currentWave) {
         var enemies = UnityEngine.Object.FindObjectsOfType<Enemy>();
         enemiesInScene = enemies.Length;
-        return enemiesInScene == EnemiesRemainingToTriggerAt;
+        return enemiesInScene <= EnemiesRemainingToTriggerAt;
     }
 }
 
