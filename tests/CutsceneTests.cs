@@ -72,19 +72,26 @@ public class CutsceneTests
 	}
 
 	// J40: an unknown action type fails when the cutscene loads, an action missing its fields when it plays; both say why.
+	// An empty cutscene ends at once and leaves the camera and the player free.
 	[Fact]
 	public void BadCutsceneJsonGivesClearErrors()
 	{
-		CutsceneTrigger missing = null;
+		CutsceneTrigger missing = null, empty = null;
 		Scenes.Boot(() =>
 		{
 			AddCutscene("{'Sequence':[{'Type':'Dance'}]}");
 			missing = AddCutscene("{'Sequence':[{'Type':'Fade','Duration':1}]}");
+			empty = AddCutscene("{'Sequence':[]}");
 		});
 		Host.Step(Scenes.Frame);
 		Assert.Contains(Host.Log, line => line.Contains("unknown type \"Dance\""));
 		var error = Assert.Throws<ApplicationException>(() => missing.Activate(null));
 		Assert.Contains("Fade type was not specified", error.Message);
+
+		empty.Activate(null);
+		Host.Step(Scenes.Frame, 2);
+		Assert.False(empty.IsActive || Object.FindObjectOfType<Player>().CinematicActive);
+		Assert.True(CameraController.Instance.FollowPlayer);
 	}
 
 	static CutsceneTrigger AddCutscene(string json)

@@ -41,6 +41,12 @@ public class Cutscene
 
 	public void BeginSequence(bool setCinematic, bool freezeCamera)
 	{
+		//An empty sequence has nothing to play.
+		if ( this.sequence.Length == 0 )
+		{
+			return;
+		}
+
 		//Begin playing the cutscene by going to the first action
 		MoveToAction(0);
 
@@ -67,7 +73,7 @@ public class Cutscene
 	{
 		if ( this.Playing )
 		{
-			Status status = this.sequence[this.currentActionIndex].Update(Time.deltaTime);
+			Status status = this.sequence[this.currentActionIndex].Update(deltaTime);
 
 			//If the current action in the sequence is finished, move to the next action.
 			if ( status == Status.Finished )
