@@ -9,8 +9,7 @@ public class HoneyTests
         Scenes.Child(pool, "Top Layer");
         var bottom = Scenes.Child(pool, "Bottom Layer");
         bottom.AddComponent<BoxCollider>().size = new Vector3(6, 1, 6);
-        Host.SetField(bottom.AddComponent<PoolBottomLayer>(), "targetHeight", 3.5f);
-        Host.SetField(bottom.GetComponent<PoolBottomLayer>(), "movementSpeed", 3f);
+        Host.SetField(bottom.AddComponent<PoolBottomLayer>(), "movementSpeed", 3f);
         var honey = pool.AddComponent<HoneyPool>();
         Host.SetField(honey, "independent", independent);
         return honey;

@@ -8,7 +8,7 @@ public class PoolBottomLayer : MonoBehaviour {
 	float startTime;
 
 	[SerializeField, Tooltip("Set the target height being Lerp'd towards. This is a better parameter for speed.")]
-	float targetHeight = -3.5f;
+	float targetHeight = 3.5f;
 
 	[Tooltip("Set the movement speed here, though altering this value is not recommended.")]
 	[SerializeField]
