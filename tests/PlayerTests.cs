@@ -88,6 +88,14 @@ public class PlayerTests
         Assert.True(Scenes.StepUntil(() => player.PlayerStunned, 30));
         Steps(0.6f);
         Assert.False(player.PlayerStunned);
+
+        // A target outside the aim-assist angle is passed over, however near the aim.
+        var at = player.transform.position;
+        var aimed = AddHitSwitch(at + new Vector3(0, 0, 7));
+        AddHitSwitch(at + new Vector3(3.5f, 0, 3));
+        Click(0, at + new Vector3(0, 0, 3));
+        Assert.True(Scenes.StepUntil(() => player.Dashing, 10));
+        Assert.Same(aimed.gameObject, player.DashTargetObject);
     }
 
     // J11: the swing hits each hittable in its cone once (a second hit would switch a HitSwitch back off);

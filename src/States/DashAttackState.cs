@@ -70,7 +70,7 @@ public class DashAttackState : AbstractState {
 
                     var distanceFromMouseToEnemy = Vector3.Distance(mousePosition, collider.transform.position);
                     var distanceFromMouseToTarget = Vector3.Distance(mousePosition, targetObject.transform.position);
-                    if (distanceFromMouseToEnemy < distanceFromMouseToTarget) {
+                    if (angleBetweenMouseAndEnemy < maxAimAssistAngle && distanceFromMouseToEnemy < distanceFromMouseToTarget) {
                         targetObject = collider.gameObject;
                     }
                 }
