@@ -66,10 +66,10 @@ public class HudMapTests
         Kit.Press(KeyCode.M);
         Assert.True(panel.activeSelf);
         Assert.Equal(0, Time.timeScale);
-        Assert.Equal(new Color(0, 143, 10), Room("A2R1").color);
-        Assert.Equal(new Color(0, 14, 191), Room("A2R2").color);
+        Assert.Equal(new Color(0, 143 / 255f, 10 / 255f), Room("A2R1").color);
+        Assert.Equal(new Color(0, 14 / 255f, 191 / 255f), Room("A2R2").color);
         Assert.Equal(1, Room("A2R2").GetComponent<CanvasGroup>().alpha);
-        Assert.Equal(new Color(119, 136, 153), Room("A2 Hub").color);
+        Assert.Equal(new Color(119 / 255f, 136 / 255f, 153 / 255f), Room("A2 Hub").color);
         Assert.Equal(0.1f, Room("A2 Hub").GetComponent<CanvasGroup>().alpha);
         Assert.Equal(new Vector3(300, 200, 0), map.GetComponentInChildren<RawImage>(true).rectTransform.position);
         Assert.Equal(0, Room("A2HubKey").GetComponent<CanvasGroup>().alpha);

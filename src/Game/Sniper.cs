@@ -118,10 +118,10 @@ public class Sniper : Enemy
 				.Enter((state) =>
 				{ //Enter state "movement": Resume the NavMeshAgent's movement
 					agent.Resume();
+					initialAttack = true;
 				})
 				.Update((state, deltaTime) =>
 				{
-					initialAttack = true;
 					if(Frozen)
 					{
 						state.Parent.ChangeState("frozen");
@@ -311,9 +311,10 @@ public class Sniper : Enemy
 		
 		NavMeshHit hit;
 		
-		NavMesh.SamplePosition(positionToTry, out hit, 5.0f, 1 << navMeshArea);
-		
-		agent.SetDestination(hit.position);
+		if (NavMesh.SamplePosition(positionToTry, out hit, 5.0f, 1 << navMeshArea))
+		{
+			agent.SetDestination(hit.position);
+		}
 	}
 
 	float CheckDistanceToPlayer()

@@ -30,6 +30,7 @@ public class DamagedState : AbstractState {
         if (Time.time > startingTime + knockBackDuration + ncCinematicDuration) {
             currentScreenShakeAmount = 0.0f;
             Parent.PopState();
+            return;
         }
         currentScreenShakeAmount = Mathf.Lerp(currentScreenShakeAmount, SCREEN_SHAKE_GOAL, SCREEN_SHAKE_ACCELERATION);
         SingletonComponent<CameraController>.Instance.ScreenShakeOnce(currentScreenShakeAmount);

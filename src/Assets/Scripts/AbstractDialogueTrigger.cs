@@ -27,7 +27,10 @@ public abstract class AbstractDialogueTrigger : MonoBehaviour
 
     void OnTriggerExit(Collider collider)
     {
-        inRange = false;
-        print("Player has exited dialogue sphere");
+        if(collider.tag == "Player")
+        {
+            inRange = false;
+            print("Player has exited dialogue sphere");
+        }
     }
 }

@@ -405,13 +405,13 @@ public class MapController : MonoBehaviour
     private float unvisitedAlpha = 0.1f;
     [SerializeField]
     [Tooltip("The colour that the current room will be set to.")]
-    private Color currentRoomColour = new Color(0.0f, 143.0f, 10.0f);
+    private Color currentRoomColour = new Color(0.0f, 143.0f / 255.0f, 10.0f / 255.0f);
     [SerializeField]
     [Tooltip("The colour that visited rooms will be set to.")]
-    private Color visitedRoomColour = new Color(0.0f, 14.0f, 191.0f);
+    private Color visitedRoomColour = new Color(0.0f, 14.0f / 255.0f, 191.0f / 255.0f);
     [SerializeField]
     [Tooltip("The colour that the unvisited rooms will be set to.")]
-    private Color unvisitedRoomColour = new Color(119.0f, 136.0f, 153.0f);
+    private Color unvisitedRoomColour = new Color(119.0f / 255.0f, 136.0f / 255.0f, 153.0f / 255.0f);
 
     [Header("Key Flags")]
     [SerializeField]

@@ -16,7 +16,7 @@ public class SpawnRandomly : MonoBehaviour {
     void Update() {
         timeSinceLastSpawn += UnityEngine.Time.deltaTime;
         if(timeSinceLastSpawn >= spawnInterval) {
-            if(UnityEngine.Random.value >= defaultChanceToSpawn) {
+            if(UnityEngine.Random.value < defaultChanceToSpawn) {
                 var newEnemy = Instantiate(enemyToSpawn, this.transform.position, this.transform.rotation);
                 timeSinceLastSpawn = 0;
             }

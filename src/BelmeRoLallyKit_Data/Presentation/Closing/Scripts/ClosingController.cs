@@ -25,6 +25,7 @@ public class ClosingController : MonoBehaviour
     [Tooltip("How long the image will stay on screen, after finishing the fade in until fading out.")]
     [SerializeField] private float logoShowDuration = 3f;
     private float gameLogoWaitDuration = 2.375f;
+    private float sceneStartTime;
     [Tooltip("The time that the first credit will wait to show after the gamelogo fades out.")]
     [SerializeField] private float firstCreditWaitTime = 1f;
     [Tooltip("The duration that the credit will remain on screen, after fading in, before fading out.")]
@@ -104,6 +105,7 @@ public class ClosingController : MonoBehaviour
     {
         // fetch game objects to update
         App.ResolveDependencies(this);
+        sceneStartTime = Time.time;
 
         gameLogo = Utils.ExpectComponentInChildren<Image>(gameObject, "Game Logo");
         memberName = Utils.ExpectComponentInChildren<Text>(gameObject, "Member Name");
@@ -159,7 +161,7 @@ public class ClosingController : MonoBehaviour
                 .Selector("fade-in-game-logo")
                     .Condition("game-logo-shown", t => gameLogoShown)
                     .Sequence("fade-in-game-logo")
-                        .Condition("check-wait-complete", t => CheckWaitComplete(0, gameLogoWaitDuration))
+                        .Condition("check-wait-complete", t => CheckWaitComplete(sceneStartTime, gameLogoWaitDuration))
                         .Splice(FadeTree(gameLogo, FadeDirection.IN))
                         .Do("set-end-flag", t => EndCurrentAction(out gameLogoShown, out gameLogoShowTime))
                     .End()
@@ -206,6 +208,11 @@ public class ClosingController : MonoBehaviour
             {
                 creditTreeBuilder.Splice(ShowCreditTree(Credits[i]));
             }
+        }
+
+        if (!correctCreditReached)
+        {
+            creditTreeBuilder.Splice(ShowOpenSourceCreditTree());
         }
 
         foreach (Credit CreditToShow in Credits)
