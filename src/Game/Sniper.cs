@@ -118,10 +118,10 @@ public class Sniper : Enemy
 				.Enter((state) =>
 				{ //Enter state "movement": Resume the NavMeshAgent's movement
 					agent.Resume();
-					initialAttack = true;
 				})
 				.Update((state, deltaTime) =>
 				{
+					initialAttack = true;
 					if(Frozen)
 					{
 						state.Parent.ChangeState("frozen");
