@@ -42,22 +42,10 @@ public class BossTests
     public void NewQueenFightsThroughHerPhases()
     {
         NewQueen queen = null;
-        RayOfStatic ray = null;
-        GameObject safe = null, back = null;
-        Scenes.Boot(() =>
-        {
-            CombatTests.SwarmerPrefab();
-            queen = Boss<NewQueen>("New Queen", new Vector3(0, 0, 2.9f), 12, 3);
-            queen.gameObject.AddComponent<NavMeshAgent>().speed = 40;
-            queen.gameObject.AddComponent<AudioSource>();
-            ray = Scenes.Child(queen.gameObject, "Ray Of Static", Vector3.up).AddComponent<RayOfStatic>();
-            Scenes.Child(ray.gameObject, "Beam").AddComponent<MeshRenderer>();
-            Scenes.Child(queen.gameObject, "Teleport In").AddComponent<ParticleSystem>();
-            Scenes.Child(queen.gameObject, "Teleport Out").AddComponent<ParticleSystem>();
-            queen.hurtSounds = new[] { new AudioClip("hurt") };
-            Host.SetField(queen, "safePlatform", safe = Scenes.Obj("Safe Platform", new Vector3(0, 5, 30)));
-            Host.SetField(queen, "returnPlatform", back = Scenes.Obj("Return Platform", new Vector3(0, 0, 8)));
-        });
+        Scenes.Boot(() => queen = NewQueen(new Vector3(0, 0, 2.9f)));
+        var ray = queen.GetComponentInChildren<RayOfStatic>();
+        var safe = new Vector3(0, 5, 30);
+        var back = new Vector3(0, 0, 8);
         var player = Object.FindObjectOfType<Player>();
         Host.SetField(player, "hitsLeftBeforeNegativeCondition", 99);
         var animator = queen.GetComponent<Animator>();
@@ -78,14 +66,14 @@ public class BossTests
         Assert.True(Scenes.StepUntil(() => player.HitPoints == 60, 5));
 
         queen.DealDamage(10, player);
-        Assert.True(Scenes.StepUntil(() => queen.transform.position == safe.transform.position, 120));
+        Assert.True(Scenes.StepUntil(() => queen.transform.position == safe, 120));
         Assert.Equal(40, bar.value);
         var swarmers = Object.FindObjectsOfType<Swarmer>();
         Assert.Equal(4, swarmers.Length);
         Host.Step(Scenes.Frame, 30);
-        Assert.NotEqual(back.transform.position, queen.transform.position);
+        Assert.NotEqual(back, queen.transform.position);
         Kill<Swarmer>(player);
-        Assert.True(Scenes.StepUntil(() => queen.transform.position == back.transform.position, 30));
+        Assert.True(Scenes.StepUntil(() => queen.transform.position == back, 30));
 
         queen.DealDamage(100, player);
         Host.Step(Scenes.Frame);
@@ -94,24 +82,46 @@ public class BossTests
         Assert.False(fill.enabled);
     }
 
+    // J25: the new queen sees each move through: she dodges a dash sideways; she dashes at a player who had walked
+    // into her before, rather than slashing at once; after her second ray of static she is stunned before the next.
+    [Fact]
+    public void NewQueenSeesEachMoveThrough()
+    {
+        NewQueen queen = null;
+        Scenes.Boot(() => queen = NewQueen(new Vector3(0, 0, 6)));
+        var player = Object.FindObjectOfType<Player>();
+        Host.MousePosition = Camera.main.WorldToScreenPoint(queen.transform.position);
+        Host.SetMouseButton(0, true);
+        Host.Step(Scenes.Frame);
+        Host.SetMouseButton(0, false);
+        Host.Step(Scenes.Frame, 20);
+        Assert.True(queen.transform.position.x < -1);
+
+        Scenes.Boot(() => queen = NewQueen(new Vector3(0, 0, 6)));
+        player = Object.FindObjectOfType<Player>();
+        EnemyFreezeController.Instance.Freeze();
+        Kit.Move(player, queen.transform.position);
+        Kit.Move(player, Vector3.zero);
+        EnemyFreezeController.Instance.Unfreeze();
+        Assert.True(Scenes.StepUntil(() => player.HitPoints == 80, 45));
+
+        Scenes.Boot(() => queen = NewQueen(new Vector3(0, 0, 20)));
+        var ray = queen.GetComponentInChildren<RayOfStatic>();
+        for (int shot = 0; shot < 2; shot++)
+        {
+            Assert.True(Scenes.StepUntil(() => ray.Visible, 60));
+            Assert.True(Scenes.StepUntil(() => !ray.Visible, 30));
+        }
+        Assert.False(Scenes.StepUntil(() => ray.Visible, 60));
+    }
+
     // J26: the effigy shows its HP bar, summons swarmers and jump-slams the player; a slam that misses
     // stuns it; hurt down to low health it summons more swarmers; then it dies.
     [Fact]
     public void EffigyOfSinFightsThroughItsPhases()
     {
         EffigyOfSin effigy = null;
-        Scenes.Boot(() =>
-        {
-            CombatTests.SwarmerPrefab();
-            effigy = Boss<EffigyOfSin>("Effigy of Sin", new Vector3(0, 0, 10), 1000, 5);
-            effigy.gameObject.AddComponent<NavMeshObstacle>();
-            for (int i = 0; i < 3; i++) effigy.gameObject.AddComponent<AudioSource>();
-            effigy.hurtSounds = new[] { new AudioClip("hurt") };
-            effigy.deathSound = new AudioClip("death");
-            Host.SetField(effigy, "jumpElevationCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));
-            Host.SetField(effigy, "jumpMovementCurve", AnimationCurve.Linear(0, 0, 1, 1));
-            Scenes.Obj("Effigy Jump Target", new Vector3(0, 0, 20));
-        });
+        Scenes.Boot(() => effigy = Effigy());
         var player = Object.FindObjectOfType<Player>();
         var animator = effigy.GetComponent<Animator>();
         var fill = BossBarFill();
@@ -145,6 +155,25 @@ public class BossTests
         Assert.Equal("death", effigy.GetComponent<AudioSource>().clip.name);
     }
 
+    // J26: each of the effigy's attacks hurts what it touches once: the leap lands on the player, then the slam
+    // drives through the player and through a swarmer too heavy to be knocked out of its way.
+    [Fact]
+    public void EffigyHitsEachTargetOnceAnAttack()
+    {
+        Swarmer swarmer = null;
+        Scenes.Boot(() =>
+        {
+            Effigy();
+            swarmer = EnemyTests.AddEnemy<Swarmer>(Scenes.Obj("Swarmer", new Vector3(0.5f, 0, -4.5f)), 0f);
+            swarmer.GetComponent<SphereCollider>().center = Vector3.up;
+            swarmer.GetComponent<Rigidbody>().mass = 1000;
+            Host.SetField(swarmer, "maxDistPursue", 0f);
+        });
+        Host.Step(Scenes.Frame, 90);
+        Assert.Equal(70, Object.FindObjectOfType<Player>().HitPoints);
+        Assert.Equal(35, swarmer.Health);
+    }
+
     static void Kill<T>(Player player) where T : Enemy
     {
         foreach (var enemy in Object.FindObjectsOfType<T>()) enemy.DealDamage(100, player);
@@ -169,6 +198,38 @@ public class BossTests
         var enemy = boss.AddComponent<T>();
         EnemyTests.Emitters(enemy);
         return enemy;
+    }
+
+    /// <summary>The new queen with her ray of static, teleport particles and platforms.</summary>
+    static NewQueen NewQueen(Vector3 position)
+    {
+        CombatTests.SwarmerPrefab();
+        var queen = Boss<NewQueen>("New Queen", position, 12, 3);
+        queen.gameObject.AddComponent<NavMeshAgent>().speed = 40;
+        queen.gameObject.AddComponent<AudioSource>();
+        var ray = Scenes.Child(queen.gameObject, "Ray Of Static", Vector3.up).AddComponent<RayOfStatic>();
+        Scenes.Child(ray.gameObject, "Beam").AddComponent<MeshRenderer>();
+        Scenes.Child(queen.gameObject, "Teleport In").AddComponent<ParticleSystem>();
+        Scenes.Child(queen.gameObject, "Teleport Out").AddComponent<ParticleSystem>();
+        queen.hurtSounds = new[] { new AudioClip("hurt") };
+        Host.SetField(queen, "safePlatform", Scenes.Obj("Safe Platform", new Vector3(0, 5, 30)));
+        Host.SetField(queen, "returnPlatform", Scenes.Obj("Return Platform", new Vector3(0, 0, 8)));
+        return queen;
+    }
+
+    /// <summary>The effigy ten ahead of the player, with its jump curves and jump target.</summary>
+    static EffigyOfSin Effigy()
+    {
+        CombatTests.SwarmerPrefab();
+        var effigy = Boss<EffigyOfSin>("Effigy of Sin", new Vector3(0, 0, 10), 1000, 5);
+        effigy.gameObject.AddComponent<NavMeshObstacle>();
+        for (int i = 0; i < 3; i++) effigy.gameObject.AddComponent<AudioSource>();
+        effigy.hurtSounds = new[] { new AudioClip("hurt") };
+        effigy.deathSound = new AudioClip("death");
+        Host.SetField(effigy, "jumpElevationCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));
+        Host.SetField(effigy, "jumpMovementCurve", AnimationCurve.Linear(0, 0, 1, 1));
+        Scenes.Obj("Effigy Jump Target", new Vector3(0, 0, 20));
+        return effigy;
     }
 
     static Renderer Decal(float threshold)

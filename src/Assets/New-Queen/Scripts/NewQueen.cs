@@ -419,7 +419,7 @@ public class NewQueen : Enemy
             .Selector("finish-or-do-second-attack")
             .Sequence("should-do-second-attack")
             .Condition("already-engaged-or-isn't-too-close-to-player",
-                t => firingSecondRay || !IsPlayerWithinDashDistance() && PlayerInRange(rayOfStatic.RayLength))
+                t => firingSecondRay || !stunnedAfterRayOfStatic && !IsPlayerWithinDashDistance() && PlayerInRange(rayOfStatic.RayLength))
             .Selector("charge-again")
             .Sequence("start-charging")
             .Condition("not-firing-second-ray", t => !firingSecondRay)
@@ -472,7 +472,7 @@ public class NewQueen : Enemy
             .Do("back-to-stun", t =>
             {
                 firingSecondRay = false;
-                return BehaviourTreeStatus.Success;
+                return BehaviourTreeStatus.Failure;
             })
             .End()
             .Do("stun-and-finish", t =>
@@ -904,9 +904,9 @@ public class NewQueen : Enemy
 
     private BehaviourTreeStatus RegisterPlayerDashThreat()
     {
+        ResetDodge();
         this.playerDashingAtQueen = true;
         this.currentlyDodging = true;
-        ResetDodge();
         return BehaviourTreeStatus.Success;
     }
 
@@ -922,6 +922,10 @@ public class NewQueen : Enemy
         if (playerStrongAttackingAtQueen)
         {
             dodgeDirection = -transform.forward;
+        }
+        else if (playerDashingAtQueen)
+        {
+            dodgeDirection = transform.right;
         }
         
         return BehaviourTreeStatus.Success;
@@ -1247,7 +1251,7 @@ public class NewQueen : Enemy
         var collidedPlayer = collision.gameObject.GetComponent<Player>();
         if (collidedPlayer != null)
         {
-            if (!collidedPlayer.Dashing)
+            if (!collidedPlayer.Dashing && currentlyDashing)
             {
                 playerHit = true;
             }

@@ -603,7 +603,7 @@ public class EffigyOfSin : Enemy, IAttacker
         }
         Player player = collision.collider.GetComponent<Player>();
 
-        if (player != null)
+        if (player != null && !hitPlayer)
         {
             player.TakeHit(gameObject, attackDamage, slamKnockBackForce);
             hitPlayer = true;
@@ -611,9 +611,10 @@ public class EffigyOfSin : Enemy, IAttacker
 
         Enemy enemy = collision.collider.GetComponent<Enemy>();
 
-        if (enemy != null)
+        if (enemy != null && !enemiesHit.Contains(enemy))
         {
             enemy.DealDamage(attackDamage, this);
+            enemiesHit.Add(enemy);
         }
     }
 
@@ -732,6 +733,8 @@ public class EffigyOfSin : Enemy, IAttacker
         defaultAudioSource.Play();
         isAttacking = true;
         attackDamage = slamDamage;
+        hitPlayer = false;
+        enemiesHit.Clear();
 
         animator.SetTrigger("Leap");
 
