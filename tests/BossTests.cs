@@ -20,14 +20,14 @@ public class BossTests
         });
         var animator = queen.GetComponent<Animator>();
 
-        StrongAttack(queen.transform.position);
+        Attack(1, queen.transform.position);
         Assert.Equal(50, queen.Health);
         Assert.True(animator.GetBool("Hit"));
         Assert.True(lowDecal.enabled);
         Assert.False(highDecal.enabled);
         Assert.False(animator.GetBool("Low Health"));
 
-        StrongAttack(queen.transform.position);
+        Attack(1, queen.transform.position);
         Assert.True(animator.GetBool("Low Health"));
         Assert.True(animator.GetBool("Dead"));
         Assert.True(highDecal.enabled);
@@ -52,7 +52,7 @@ public class BossTests
         var fill = BossBarFill();
         var bar = fill.GetComponentInParent<UnityEngine.UI.Slider>();
 
-        StrongAttack(queen.transform.position);
+        Attack(1, queen.transform.position);
         Assert.True(fill.enabled);
         Assert.Equal(50, bar.maxValue);
         Assert.True(animator.WasTriggered("Dodge"));
@@ -90,11 +90,7 @@ public class BossTests
         NewQueen queen = null;
         Scenes.Boot(() => queen = NewQueen(new Vector3(0, 0, 6)));
         var player = Object.FindObjectOfType<Player>();
-        Host.MousePosition = Camera.main.WorldToScreenPoint(queen.transform.position);
-        Host.SetMouseButton(0, true);
-        Host.Step(Scenes.Frame);
-        Host.SetMouseButton(0, false);
-        Host.Step(Scenes.Frame, 20);
+        Attack(0, queen.transform.position);
         Assert.True(queen.transform.position.x < -1);
 
         Scenes.Boot(() => queen = NewQueen(new Vector3(0, 0, 6)));
@@ -240,13 +236,13 @@ public class BossTests
         return renderer;
     }
 
-    /// <summary>The player's strong attack aimed with the mouse at a point, through its windup and swing.</summary>
-    static void StrongAttack(Vector3 target)
+    /// <summary>The player's dash (mouse 0) or strong (mouse 1) attack aimed with the mouse at a point, through its windup and swing.</summary>
+    static void Attack(int button, Vector3 target)
     {
         Host.MousePosition = Camera.main.WorldToScreenPoint(target);
-        Host.SetMouseButton(1, true);
+        Host.SetMouseButton(button, true);
         Host.Step(Scenes.Frame);
-        Host.SetMouseButton(1, false);
+        Host.SetMouseButton(button, false);
         Host.Step(Scenes.Frame, 20);
     }
 }
