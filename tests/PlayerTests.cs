@@ -64,7 +64,7 @@ public class PlayerTests
             swarmer = AddSwarmer(new Vector3(5, 0, 0));
             decoy = AddHitSwitch(new Vector3(2.5f, 0, 1.5f));
         });
-        Singleton<ComboController>.Instance.Reset();
+        ComboController.Instance.Reset();
 
         Click(0, new Vector3(5, 0, 2.2f));
         Assert.False(player.Dashing);
@@ -79,11 +79,11 @@ public class PlayerTests
         Assert.True(player.Dashing);
         Assert.True(Scenes.StepUntil(() => swarmer.IsDead(), 15));
         Steps(0.2f);
-        Assert.Equal(1, Singleton<ComboController>.Instance.EnemiesKilled);
+        Assert.Equal(1, ComboController.Instance.EnemiesKilled);
         Assert.False(player.PlayerStunned);
 
         Steps(1);
-        Assert.Equal(0, Singleton<ComboController>.Instance.EnemiesKilled);
+        Assert.Equal(0, ComboController.Instance.EnemiesKilled);
         Click(0, player.transform.position + Vector3.back * 5);
         Assert.True(Scenes.StepUntil(() => player.PlayerStunned, 30));
         Steps(0.6f);

@@ -26,7 +26,7 @@ public class RespawnController {
 	}
 
 	public void RespawnNow() {
-		SingletonComponent<CameraController>.Instance.FadeIn(fadeDuration);
+		CameraController.Instance.FadeIn(fadeDuration);
 		this.SplitSceneManager.LastPlayerSpawnPoint.WarpPlayerToSpawn();
 
 		Enemy[] enemies = UnityEngine.Object.FindObjectsOfType<Enemy>();

@@ -78,7 +78,7 @@ public class SplitSceneManager: ISplitSceneManager {
 	
 		var scenesToUnload = FindLoadedScenes();
 		AsyncOperation asyncLoadScene = null;
-		return SingletonComponent<CameraController>.Instance.FadeOut(sceneSwitchFadeDuration)
+		return CameraController.Instance.FadeOut(sceneSwitchFadeDuration)
 			.Then(() => {
 				asyncLoadScene = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
 				asyncLoadScene.allowSceneActivation = false;
@@ -91,7 +91,7 @@ public class SplitSceneManager: ISplitSceneManager {
 				return SetUpNewScene(SceneManager.GetSceneByName(sceneName), asyncLoadScene, spawnPointName, scenesToUnload);
 			})
 			.Then(() => {
-				return SingletonComponent<CameraController>.Instance.FadeIn(sceneSwitchFadeDuration);
+				return CameraController.Instance.FadeIn(sceneSwitchFadeDuration);
 			})
 			.Catch((ex) => {
 				UnityEngine.Debug.LogException(ex);

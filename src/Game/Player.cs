@@ -256,7 +256,7 @@ public class Player : MonoBehaviour, IAttacker {
 						if (dashTargetHit) {
 							currentDashComboDuration = dashComboDuration;
 						} else {
-							Singleton<ComboController>.Instance.Reset();
+							ComboController.Instance.Reset();
 						}
 					})
 					.State<DashAttackState>()
@@ -349,7 +349,7 @@ public class Player : MonoBehaviour, IAttacker {
 			return;
 		}
 
-		InputManager inputManager = SingletonComponent<InputManager>.Instance;
+		InputManager inputManager = InputManager.Instance;
 
 		Vector3 movement = new Vector3(inputManager.GetHorizontalMovement(), 0.0f, inputManager.GetVerticalMovement());
 		if (movement.sqrMagnitude > 1.0f) {
@@ -413,7 +413,7 @@ public class Player : MonoBehaviour, IAttacker {
 			currentDashComboDuration -= Time.deltaTime;
 			if (currentDashComboDuration <= 0.0f) {
 				currentDashComboDuration = 0.0f;
-				Singleton<ComboController>.Instance.Reset();
+				ComboController.Instance.Reset();
 			}
 		}
 	}
@@ -580,7 +580,7 @@ public class Player : MonoBehaviour, IAttacker {
 	// Called when the player has killed an enemy.
 	public void RegisterKill() {
 		if (dashAttacking || currentDashComboDuration > 0.0f) {
-			Singleton<ComboController>.Instance.AddToCombo();
+			ComboController.Instance.AddToCombo();
 		}
 		if (bloodthirsty) {
 			Heal(bloodthirstyHealAmount);

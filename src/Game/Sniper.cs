@@ -280,7 +280,7 @@ public class Sniper : Enemy
 					//the direction that the camera should be kicked.
 
 					Vector3 forwardVector = transform.position - player.transform.position;
-					SingletonComponent<CameraController>.Instance.ScreenKick(forwardVector, screenKickDistance);
+					CameraController.Instance.ScreenKick(forwardVector, screenKickDistance);
 					state.StartDeathSequence(durationToDestruction);
 				})
 				.Update((state, deltaTime) => 

@@ -225,7 +225,7 @@ public class Swarmer : Enemy
 
 
                     Vector3 forwardVector = transform.position - player.transform.position;
-					SingletonComponent<CameraController>.Instance.ScreenKick(forwardVector, screenKickDistance);
+					CameraController.Instance.ScreenKick(forwardVector, screenKickDistance);
 					state.StartDeathSequence(durationToDestruction);
 
 				})

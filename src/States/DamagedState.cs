@@ -22,7 +22,7 @@ public class DamagedState : AbstractState {
         this.ncCinematicDuration = duration;
         this.hitsLeft = hitsLeft;
 
-        SingletonComponent<CameraController>.Instance.ShowDamagedCinematic(duration);
+        CameraController.Instance.ShowDamagedCinematic(duration);
         SpotlightController.SetSpotlightHitsModifier(hitsLeft);
 
     }
@@ -33,6 +33,6 @@ public class DamagedState : AbstractState {
             return;
         }
         currentScreenShakeAmount = Mathf.Lerp(currentScreenShakeAmount, SCREEN_SHAKE_GOAL, SCREEN_SHAKE_ACCELERATION);
-        SingletonComponent<CameraController>.Instance.ScreenShakeOnce(currentScreenShakeAmount);
+        CameraController.Instance.ScreenShakeOnce(currentScreenShakeAmount);
     }
 }

@@ -28,7 +28,7 @@ public class DashAttackState : AbstractState {
         }
 
 
-        if (SingletonComponent<InputManager>.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard) {
+        if (InputManager.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard) {
             Quaternion lookRotation = Quaternion.LookRotation((mousePosition - player.transform.position).normalized, player.transform.up);
             player.rotation = lookRotation;
         }
@@ -53,7 +53,7 @@ public class DashAttackState : AbstractState {
                 var distanceFromPlayerToEnemy = collider.transform.position - player.transform.position;
                 Vector3 relevantMousePosition;
 
-                if (SingletonComponent<InputManager>.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard) {
+                if (InputManager.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard) {
                     relevantMousePosition = mousePosition - player.transform.position;
                 } else {
                     relevantMousePosition = player.transform.forward;

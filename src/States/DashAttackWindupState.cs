@@ -13,7 +13,7 @@ public class DashAttackWindupState : AbstractState {
 			duration = 0.0f;
 		}
 
-		if (SingletonComponent<InputManager>.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard) {
+		if (InputManager.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard) {
 			playerRigidbody.MoveRotation(Quaternion.LookRotation((clickPosition - playerRigidbody.transform.position).normalized));
 		}
 	}

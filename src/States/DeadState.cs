@@ -12,7 +12,7 @@ public class DeadState : AbstractState {
     public void Die(float duration) {
         startingTime = Time.time;
         deathDuration = duration;
-        SingletonComponent<CameraController>.Instance.ShowDeathCinematic(duration);
+        CameraController.Instance.ShowDeathCinematic(duration);
 
     }
 

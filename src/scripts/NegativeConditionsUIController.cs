@@ -207,7 +207,7 @@ public class NegativeConditionsUIController : MonoBehaviour
     {
         if (enabled)
         {
-            SingletonComponent<InputManager>.Instance.PushModalUI();
+            InputManager.Instance.PushModalUI();
 
             //make negative conditions button bank active (ie user input responsive)
             if (secondConditionDisplayed != Player.NegativeCondition.None)
@@ -232,7 +232,7 @@ public class NegativeConditionsUIController : MonoBehaviour
             firstNCButton.interactable = false;
             secondNCButton.interactable = false;
             Time.timeScale = 1.0f;
-            SingletonComponent<InputManager>.Instance.PopModalUI();
+            InputManager.Instance.PopModalUI();
         }
     }
 

@@ -148,7 +148,7 @@ public class MapController : MonoBehaviour
     void UpdateMapActivation()
     {
         //If Map is allowed to be seen, button is being pressed, and the Player is not in a cinematic
-        if (MapController.mapAvailable && SingletonComponent<InputManager>.Instance.GetMapButtonDown() && !player.CinematicActive)
+        if (MapController.mapAvailable && InputManager.Instance.GetMapButtonDown() && !player.CinematicActive)
         {
             //Toggle map on
             bool active = panel.activeSelf;
@@ -156,7 +156,7 @@ public class MapController : MonoBehaviour
 
             if (panel.activeSelf)
             {
-                SingletonComponent<InputManager>.Instance.PushModalUI();
+                InputManager.Instance.PushModalUI();
                 Time.timeScale = 0.0f;
 
                 UpdateFromSavedState();
@@ -230,7 +230,7 @@ public class MapController : MonoBehaviour
             else
             {
                 Time.timeScale = 1.0f;
-                SingletonComponent<InputManager>.Instance.PopModalUI();
+                InputManager.Instance.PopModalUI();
             }
         }
     }

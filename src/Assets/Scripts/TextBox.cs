@@ -170,7 +170,7 @@ public class TextBox : MonoBehaviour
     /// </summary>
     public void UpdateText()
     {
-        if(SingletonComponent<InputManager>.Instance.GetInteractButtonDown() && textBoxSetUp)
+        if(InputManager.Instance.GetInteractButtonDown() && textBoxSetUp)
         {
             currentLine++;
             PlaySound();

@@ -247,7 +247,7 @@ public abstract class Enemy : MonoBehaviour, IHittable
 
     public float CalculateAdditionToHitImpactPitch()
     {
-        return Singleton<ComboController>.Instance.EnemiesKilled * 0.1f;
+        return ComboController.Instance.EnemiesKilled * 0.1f;
     }
     #endregion
 }

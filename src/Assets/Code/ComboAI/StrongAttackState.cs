@@ -11,7 +11,7 @@ public class StrongAttackState : AbstractState
         windUpDuration = duration;
         startTime = Time.time;
         playerRigidbody.velocity = Vector3.zero;
-        if(SingletonComponent<InputManager>.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard)
+        if(InputManager.Instance.CurrentControlScheme == InputManager.ControlScheme.MouseAndKeyboard)
         {
             player.transform.LookAt(mousePosition);
         }

@@ -23,7 +23,7 @@ public class ButtonPromptSwitch : AbstractSwitch
     {
         if (playerWithinTriggerArea)
         {
-            if (SingletonComponent<InputManager>.Instance.GetInteractButtonDown() && !alreadyTriggered)
+            if (InputManager.Instance.GetInteractButtonDown() && !alreadyTriggered)
             {
                 alreadyTriggered = true;
                 promptSprite.enabled = false;
@@ -70,7 +70,7 @@ public class ButtonPromptSwitch : AbstractSwitch
 
     private void UpdateSprites()
     {
-        switch (SingletonComponent<InputManager>.Instance.CurrentControlScheme)
+        switch (InputManager.Instance.CurrentControlScheme)
         {
             case InputManager.ControlScheme.MouseAndKeyboard:
                 promptSprite.sprite = mouseAndKeyboardSprite;

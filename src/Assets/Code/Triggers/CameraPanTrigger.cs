@@ -17,10 +17,10 @@ public class CameraPanTrigger : Trigger
     public override void Activate(AbstractSwitch activator)
     {
         Player player = Utils.ExpectComponentInLoadedScenes<Player>();
-        SingletonComponent<CameraController>.Instance.ShowCameraPan(panInDuration, waitOnTargetDuration, objectToPanTo);
+        CameraController.Instance.ShowCameraPan(panInDuration, waitOnTargetDuration, objectToPanTo);
         if (clipToPlay != null)
         {
-            SingletonComponent<CameraController>.Instance.StartCoroutine(SingletonComponent<CameraController>.Instance.PlayPanSound(panInDuration, clipToPlay));
+            CameraController.Instance.StartCoroutine(CameraController.Instance.PlayPanSound(panInDuration, clipToPlay));
         }
         else
         {
