@@ -32,7 +32,7 @@ public class SplitSceneManager: ISplitSceneManager {
 			return "Switching to scene '" + sceneName + "'.";
 		});
 		debugConsole.RegisterCommand("WhereAmI", (args) => {
-			return "Currently active scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+			return "Currently active scene: " + SceneManager.GetActiveScene().name;
 		});
 	}
 
@@ -42,7 +42,7 @@ public class SplitSceneManager: ISplitSceneManager {
 	void InitSharedScene() {
 		// if shared scene is not currently loaded, search all loaded scenes...
 		for (int i = 0; i < SceneManager.sceneCount; i++) {
-			Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneAt(i);
+			Scene scene = SceneManager.GetSceneAt(i);
 			if (scene.name == sharedSceneName) {
 				sharedScene = scene;
 				break;
@@ -94,7 +94,7 @@ public class SplitSceneManager: ISplitSceneManager {
 				return CameraController.Instance.FadeIn(sceneSwitchFadeDuration);
 			})
 			.Catch((ex) => {
-				UnityEngine.Debug.LogException(ex);
+				Debug.LogException(ex);
 			});
 	}
 
@@ -117,14 +117,14 @@ public class SplitSceneManager: ISplitSceneManager {
 		}).Then(() => {
 			return SetUpNewScene(SceneManager.GetSceneByBuildIndex(sceneIndex), asyncLoadScene, spawnPointName, scenesToUnload);
 		}).Catch((ex) => {
-			UnityEngine.Debug.LogException(ex);
+			Debug.LogException(ex);
 		});
 	}
 
 	List<Scene> FindLoadedScenes() {
 		var scenes = new List<Scene>();
 		for (int i = 0; i < SceneManager.sceneCount; i++) {
-			Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneAt(i);
+			Scene scene = SceneManager.GetSceneAt(i);
 			if (scene.name != sharedSceneName) {
 				scenes.Add(scene);
 			}
@@ -160,14 +160,14 @@ public class SplitSceneManager: ISplitSceneManager {
 		var validSpawnPoints = spawnPoints.Where(spawnPoint => spawnPoint.Name == spawnPointName);
 		if (validSpawnPoints.Any()) {
 			if (validSpawnPoints.Count() > 1) {
-				UnityEngine.Debug.LogWarning("Multiple spawn points configured with name \"" + spawnPointName + "\". Warping player to first.");
+				Debug.LogWarning("Multiple spawn points configured with name \"" + spawnPointName + "\". Warping player to first.");
 			}
 			var spawnPoint = validSpawnPoints.First();
 			LastPlayerSpawnPoint = spawnPoint;
 			spawnPoint.WarpPlayerToSpawn();
 		}
 		else {
-			UnityEngine.Debug.LogError("No player spawn point configured with name \"" + spawnPointName + "\". Keeping original position from previous scene.");
+			Debug.LogError("No player spawn point configured with name \"" + spawnPointName + "\". Keeping original position from previous scene.");
 		}
 	}
 

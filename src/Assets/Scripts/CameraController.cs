@@ -99,8 +99,8 @@ public class CameraController : SingletonComponent<CameraController>
 
 		AudioSource = Utils.ExpectComponent<AudioSource>(gameObject);
 
-		ncCinematicZoomInSpeed = ncCinematicZoom / (float)ncCinematicZoomInDuration;
-		ncCinematicZoomOutSpeed = ncCinematicZoom / (float)ncCinematicZoomOutDuration;
+		ncCinematicZoomInSpeed = ncCinematicZoom / ncCinematicZoomInDuration;
+		ncCinematicZoomOutSpeed = ncCinematicZoom / ncCinematicZoomOutDuration;
 
 		initialFieldOfView = camera.fieldOfView;
 
@@ -267,7 +267,7 @@ public class CameraController : SingletonComponent<CameraController>
        
         if (screenKickOffset != Vector3.zero)
 		{
-			camera.transform.position = new Vector3(camera.transform.position.x + screenKickOffset.x, camera.transform.position.y + screenKickOffset.y, camera.transform.position.z + screenKickOffset.z);
+			camera.transform.position += screenKickOffset;
 			screenKickOffset = Vector3.zero;
 		}
 
@@ -358,7 +358,7 @@ public class CameraController : SingletonComponent<CameraController>
 		this.panWaitDuration = panWaitDuration;
 		panningTowards = objectToPanTo;
 		initialCameraPanPosition = this.gameObject.transform.position;
-		positionPanningTo = new Vector3(panningTowards.transform.position.x + FollowOffset.x, panningTowards.transform.position.y + FollowOffset.y, panningTowards.transform.position.z + FollowOffset.z);
+		positionPanningTo = panningTowards.transform.position + FollowOffset;
 		panInSpeed = Vector3.Distance(initialCameraPanPosition, positionPanningTo) / panTowardsDuration;
 		panningToObject = true;
 	}

@@ -43,7 +43,7 @@ public class PlayerHitPointsUI : AbstractHitPointsUI
     /// </summary>
     private void Start()
     {
-        player = Utils.ExpectComponentInLoadedScenes<Player>(); ;
+        player = Utils.ExpectComponentInLoadedScenes<Player>();
         HitPointsSlider.value = player.HitPoints;
     }
 
@@ -67,8 +67,7 @@ public class PlayerHitPointsUI : AbstractHitPointsUI
         RectTransform rect = HitPointsSlider.GetComponent<RectTransform>();
         rect.localScale += new Vector3(0.15f, 0.0f);
 
-        RectTransform rectTwo = HitPointsSlider.GetComponent<RectTransform>();
-        rectTwo.localPosition -= new Vector3(30.0f, 0.0f);
+        rect.localPosition -= new Vector3(30.0f, 0.0f);
 
         HitPointsSlider.maxValue = player.MaxHitPoints;
     }

@@ -17,7 +17,7 @@ public class SpawnRandomly : MonoBehaviour {
         timeSinceLastSpawn += UnityEngine.Time.deltaTime;
         if(timeSinceLastSpawn >= spawnInterval) {
             if(UnityEngine.Random.value < defaultChanceToSpawn) {
-                var newEnemy = Instantiate(enemyToSpawn, this.transform.position, this.transform.rotation);
+                Instantiate(enemyToSpawn, this.transform.position, this.transform.rotation);
                 timeSinceLastSpawn = 0;
             }
             else {

@@ -98,7 +98,7 @@ public class TextBox : MonoBehaviour
             this.characterPortrait.sprite = characterPortrait;
         }
 
-        textLines = text.Split(('\n'));
+        textLines = text.Split('\n');
         CheckIfNextLineIsDescription();
         this.dialogue.text = textLines[currentLine];
 

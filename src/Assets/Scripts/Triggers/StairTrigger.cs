@@ -77,7 +77,7 @@ public class StairTrigger : Trigger
 
 		// Do the deactivate middle way through the camera pan
 		StartCoroutine (Utils.DoAfterSeconds (cameraPanDuration + waitTime / 2, () => {
-			player.transform.position = new Vector3 (endOfStairs.transform.position.x, endOfStairs.transform.position.y, endOfStairs.transform.position.z) + -endOfStairs.transform.forward * 3;
+			player.transform.position = endOfStairs.transform.position - endOfStairs.transform.forward * 3;
 			player.gameObject.SetActive (true);
 		}));
 

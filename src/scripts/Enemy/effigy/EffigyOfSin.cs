@@ -656,7 +656,7 @@ public class EffigyOfSin : Enemy, IAttacker
 
     private bool CheckSlamWindupCompletion()
     {
-        return Time.time > slamWindUpStartTime + slamWindUpDuration ? true : false;
+        return Time.time > slamWindUpStartTime + slamWindUpDuration;
     }
 
     private BehaviourTreeStatus PerformSlam()
@@ -768,7 +768,7 @@ public class EffigyOfSin : Enemy, IAttacker
             return true;
         }
 
-        return Vector3.Distance(currentJumpTarget, transform.position) < 0.5 ? true : false;
+        return Vector3.Distance(currentJumpTarget, transform.position) < 0.5;
     }
 
     private BehaviourTreeStatus InitiateSlide()
@@ -880,7 +880,7 @@ public class EffigyOfSin : Enemy, IAttacker
 
     private bool CheckForDeath()
     {
-        return Health <= 0 ? true : false;
+        return Health <= 0;
     }
 
     private BehaviourTreeStatus Die()

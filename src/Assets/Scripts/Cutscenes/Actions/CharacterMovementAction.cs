@@ -42,7 +42,7 @@ namespace Assets.Code.Cutscenes.Actions
 			//decide whether or not we want to consider the height of the object in the character's movement
 			if (MoveUpOrDown)
 			{
-				destination = new Vector3(objectTransform.position.x, objectTransform.position.y, objectTransform.position.z);
+				destination = objectTransform.position;
 			}
 			else
 			{
