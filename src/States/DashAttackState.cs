@@ -10,10 +10,10 @@ public class DashAttackState : AbstractState {
 
     GameObject targetObject;
 
-    public GameObject StartDash(Rigidbody playerObject, float duration, float dashVelocity, float maxDashDistance, float maxDashAimAssistAngle, Vector3 mousePosition) {
+    public GameObject StartDash(Rigidbody playerRigidbody, float duration, float dashVelocity, float maxDashDistance, float maxDashAimAssistAngle, Vector3 mousePosition) {
         startingTime = Time.time;
         velocity = dashVelocity;
-        player = playerObject;
+        player = playerRigidbody;
         targetObject = null;
         this.duration = duration;
 
@@ -38,8 +38,7 @@ public class DashAttackState : AbstractState {
     }
 
     private Vector3 GetDirectionToTarget() {
-        var direction = (targetObject.transform.position - player.transform.position).normalized;            
-        return direction;
+        return (targetObject.transform.position - player.transform.position).normalized;
     }
 
     private void TryFindingTargetObject(Vector3 mousePosition, float maxDistance, float maxAimAssistAngle)

@@ -51,7 +51,7 @@ public class CellLightOrbit : MonoBehaviour
 	// Update is called once per frame
 	private void Update ()
 	{
-		//Remove any lights that have been destroyed, since it is faster to do in bulk instead of every Immediate[Enter/Exit].
+		//Remove any lights that have been destroyed, since it is faster to do in bulk instead of every OnTrigger[Enter/Exit].
 		this.nearbyLights.RemoveAll(item => item == null);
 
 		float currentLowestSqrMag = float.MaxValue;

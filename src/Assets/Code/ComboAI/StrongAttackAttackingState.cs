@@ -39,7 +39,7 @@ public class StrongAttackAttackingState : AbstractState
                 return Vector3.Angle(playerTransform.forward, Vector3.Normalize(playerToEnemy)) <= attackAngleDegrees;
                 }).
             Select(collider => collider.GetComponent<IHittable>()).
-            Where(hitEnemy => !alreadyHit.Contains(hitEnemy));
+            Where(hittable => !alreadyHit.Contains(hittable));
         foreach (var enemy in enemiesInRange)
         {
             enemy.DealDamage(damageDealt, Utils.ExpectComponent<Player>(playerTransform.gameObject));

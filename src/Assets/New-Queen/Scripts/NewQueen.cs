@@ -1198,10 +1198,10 @@ public class NewQueen : Enemy
 
     private void LookAtPlayer()
     {
-        Vector3 playerHorizonalPosition = player.transform.position - this.transform.position;
-        playerHorizonalPosition.y = 0f;
+        Vector3 playerHorizontalPosition = player.transform.position - this.transform.position;
+        playerHorizontalPosition.y = 0f;
 
-        rigidbody.MoveRotation(Quaternion.LookRotation(playerHorizonalPosition));
+        rigidbody.MoveRotation(Quaternion.LookRotation(playerHorizontalPosition));
     }
 
     private BehaviourTreeStatus SetNavigationEnabled(bool enabled)

@@ -138,7 +138,7 @@ public class ClosingController : MonoBehaviour
             .End()
             .Sequence("switch-scenes")
                 .Condition("music-has-finished-fading", t => CheckMusicFadeOutCompletion())
-                .Do("scene-change", t => SwitchToOpeningScene())
+                .Do("scene-change", t => QuitGame())
             .End()
 
             .End()
@@ -562,12 +562,12 @@ public class ClosingController : MonoBehaviour
         if (direction == FadeDirection.IN)
         {
             float fadeTime = Mathf.Clamp01((Time.time - buttonFadeStartTime) / buttonFadeInDuration);
-            buttonToFadeOne.GetComponentInParent<CanvasGroup>().alpha = Mathf.Clamp01((Time.time - buttonFadeStartTime) / buttonFadeInDuration);
+            buttonToFadeOne.GetComponentInParent<CanvasGroup>().alpha = fadeTime;
         }
         else
         {
             float fadeTime = Mathf.Clamp01((Time.time - buttonFadeStartTime) / buttonFadeOutDuration);
-            buttonToFadeOne.GetComponentInParent<CanvasGroup>().alpha = 1f - Mathf.Clamp01((Time.time - buttonFadeStartTime) / buttonFadeOutDuration);
+            buttonToFadeOne.GetComponentInParent<CanvasGroup>().alpha = 1f - fadeTime;
         }
 
         return lastFade ? FluentBehaviourTree.BehaviourTreeStatus.Success : FluentBehaviourTree.BehaviourTreeStatus.Running;
@@ -640,7 +640,7 @@ public class ClosingController : MonoBehaviour
     /*
      * Scene Switch Methods
      */
-    private FluentBehaviourTree.BehaviourTreeStatus SwitchToOpeningScene()
+    private FluentBehaviourTree.BehaviourTreeStatus QuitGame()
     {
         Application.Quit();
         return FluentBehaviourTree.BehaviourTreeStatus.Success;
