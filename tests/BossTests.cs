@@ -4,7 +4,7 @@ using Xunit;
 
 public class BossTests
 {
-    // J24: each blow raises guilt and shows the decals whose threshold it reached; below half health the
+    // each blow raises guilt and shows the decals whose threshold it reached; below half health the
     // low-health phase; at no health the queen falls and dies a second later.
     [Fact]
     public void QueenBeeTakesBlowsWithGuilt()
@@ -36,7 +36,7 @@ public class BossTests
         Assert.True(Scenes.StepUntil(() => queen.CompareTag("Dead"), 20));
     }
 
-    // J25: the new queen shows her HP bar, dodges a strong attack, dash attacks, strong attacks, fires her ray
+    // the new queen shows her HP bar, dodges a strong attack, dash attacks, strong attacks, fires her ray
     // of static; hit, she fades away summoning swarmers and drops back once they are dead; then she dies.
     [Fact]
     public void NewQueenFightsThroughHerPhases()
@@ -82,7 +82,7 @@ public class BossTests
         Assert.False(fill.enabled);
     }
 
-    // J25: the new queen sees each move through: she dodges a dash sideways; she dashes at a player who had walked
+    // the new queen sees each move through: she dodges a dash sideways; she dashes at a player who had walked
     // into her before, rather than slashing at once; after her second ray of static she is stunned before the next.
     [Fact]
     public void NewQueenSeesEachMoveThrough()
@@ -111,7 +111,7 @@ public class BossTests
         Assert.False(Scenes.StepUntil(() => ray.Visible, 60));
     }
 
-    // J26: the effigy shows its HP bar, summons swarmers and jump-slams the player; a slam that misses
+    // the effigy shows its HP bar, summons swarmers and jump-slams the player; a slam that misses
     // stuns it; hurt down to low health it summons more swarmers; then it dies.
     [Fact]
     public void EffigyOfSinFightsThroughItsPhases()
@@ -151,7 +151,7 @@ public class BossTests
         Assert.Equal("death", effigy.GetComponent<AudioSource>().clip.name);
     }
 
-    // J26: each of the effigy's attacks hurts what it touches once: the leap lands on the player, then the slam
+    // each of the effigy's attacks hurts what it touches once: the leap lands on the player, then the slam
     // drives through the player and through a swarmer too heavy to be knocked out of its way.
     [Fact]
     public void EffigyHitsEachTargetOnceAnAttack()

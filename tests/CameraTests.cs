@@ -5,7 +5,7 @@ using Xunit;
 
 public class CameraTests
 {
-	// J41: the camera follows the player, kicks, shakes, pans, plays the damaged and death cinematics and
+	// the camera follows the player, kicks, shakes, pans, plays the damaged and death cinematics and
 	// sets its condition effects from the player's creepiness (no bloom in the effigy scene).
 	[Fact]
 	public void CameraFollowsKicksShakesPansAndPlaysCinematics()

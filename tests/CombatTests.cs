@@ -4,7 +4,7 @@ using Xunit;
 
 public class CombatTests
 {
-    // J28: waves start on each of the five triggers, spawn at spawn points and activate objects; the timer
+    // waves start on each of the five triggers, spawn at spawn points and activate objects; the timer
     // waits while enemies are frozen; the end trigger fires once every wave is defeated.
     [Fact]
     public void EncounterFromJsonRunsItsWaves()
@@ -50,7 +50,7 @@ public class CombatTests
         Assert.True(Scenes.StepUntil(() => opened.activeSelf, 10));
     }
 
-    // J28: an unknown enemy type or spawn point is an error that names it; nothing spawns.
+    // an unknown enemy type or spawn point is an error that names it; nothing spawns.
     [Fact]
     public void BadEnemyTypeOrSpawnPointIsAClearError()
     {

@@ -6,7 +6,7 @@ using Object = UnityEngine.Object;
 
 public class CutsceneTests
 {
-	// J40: walking into a switch plays a cutscene from JSON: its actions in order, the camera frozen, the player locked.
+	// walking into a switch plays a cutscene from JSON: its actions in order, the camera frozen, the player locked.
 	[Fact]
 	public void CutsceneFromJsonPlaysItsActionsInOrder()
 	{
@@ -71,7 +71,7 @@ public class CutsceneTests
 		Assert.False(player.CinematicActive);
 	}
 
-	// J40: an unknown action type fails when the cutscene loads, an action missing its fields when it plays; both say why.
+	// an unknown action type fails when the cutscene loads, an action missing its fields when it plays; both say why.
 	// An empty cutscene ends at once and leaves the camera and the player free.
 	[Fact]
 	public void BadCutsceneJsonGivesClearErrors()

@@ -4,7 +4,7 @@ using static SwitchTests;
 
 public class DialogueTests
 {
-    // J36: a switch's DialogueTrigger, walking into a DialogueOnCollision, or middle-clicking in a DialogueOnInteraction
+    // a switch's DialogueTrigger, walking into a DialogueOnCollision, or middle-clicking in a DialogueOnInteraction
     // opens the text box; E advances the lines ([DESC] ones in italics without name and portrait); the game is
     // paused until the last line, then the box hides and the DialogueOn* object is gone.
     [Fact]

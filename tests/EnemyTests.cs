@@ -48,7 +48,7 @@ public class EnemyTests
 
     static Player Player => Object.FindObjectOfType<Player>();
 
-    // J21: the swarmer idles, pursues in range, winds up, charges into the player again and again (the player
+    // the swarmer idles, pursues in range, winds up, charges into the player again and again (the player
     // backing off a step after each hit, one of which gains a condition and freezes enemies), freezes, dies.
     [Fact]
     public void SwarmerPursuesChargesAndDies()
@@ -83,7 +83,7 @@ public class EnemyTests
         Assert.True(Scenes.StepUntil(() => swarmer == null, 120));
     }
 
-    // J22: the sniper approaches into range, winds up (lens flare, light), its ray hits once a shot, follows up,
+    // the sniper approaches into range, winds up (lens flare, light), its ray hits once a shot, follows up,
     // flees when the player comes close, freezes, dies.
     [Fact]
     public void SniperKeepsItsRangeAndShoots()
@@ -131,7 +131,7 @@ public class EnemyTests
         Assert.True(Scenes.StepUntil(() => sniper == null, 100));
     }
 
-    // J23: the honey slime waits out of range, hops toward the player in range, hits on contact, dies and despawns.
+    // the honey slime waits out of range, hops toward the player in range, hits on contact, dies and despawns.
     [Fact]
     public void HoneySlimeHopsHitsAndDespawns()
     {
@@ -161,7 +161,7 @@ public class EnemyTests
         Assert.True(Scenes.StepUntil(() => slime == null, 60));
     }
 
-    // J27: a hit damages, knocks back and sparks; the death tells the wave, freezes the screen briefly, tags the
+    // a hit damages, knocks back and sparks; the death tells the wave, freezes the screen briefly, tags the
     // enemy "Dead", fires its death trigger, drops a health orb, turns it to the death material, adds guilt.
     [Fact]
     public void EnemyTakesHitsAndDies()
@@ -201,7 +201,7 @@ public class EnemyTests
         Assert.Equal(1, Time.timeScale);
     }
 
-    // J29: SpawnRandomly spawns its enemy no sooner than its interval; the dynamic spawner follows the player.
+    // SpawnRandomly spawns its enemy no sooner than its interval; the dynamic spawner follows the player.
     [Fact]
     public void SpawnersSpawnAndFollow()
     {
@@ -230,7 +230,7 @@ public class EnemyTests
         Assert.Equal(new Vector3(6, 0, 0), follower.position);
     }
 
-    // J30: the player steps on a switch whose KillAllEnemiesTrigger kills every enemy in the room.
+    // the player steps on a switch whose KillAllEnemiesTrigger kills every enemy in the room.
     [Fact]
     public void KillAllEnemiesTriggerKillsEveryEnemy()
     {

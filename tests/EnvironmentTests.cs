@@ -13,7 +13,7 @@ public class EnvironmentTests
         Host.SetField(dropper, "chanceToSpawn", 1f);
     }
 
-    // J16: one strong attack cuts a flower and kills a swarmer; each drops an orb; picking them up heals.
+    // one strong attack cuts a flower and kills a swarmer; each drops an orb; picking them up heals.
     [Fact]
     public void KilledEnemiesAndCutFlowersDropHealingOrbs()
     {
@@ -67,7 +67,7 @@ public class EnvironmentTests
         return show;
     }
 
-    // J39: a switch's triggers play a sound, show an object, raise a plaque, destroy an object, change
+    // a switch's triggers play a sound, show an object, raise a plaque, destroy an object, change
     // the music with fades (or play a one-shot), and set a remote switch in another room.
     [Fact]
     public void TriggersDoWhatTheySay()
@@ -118,7 +118,7 @@ public class EnvironmentTests
         Kit.Move(player, new Vector3(0, 0, 10), () => ladder != null && ladder.activeSelf);
     }
 
-    // J42: grass rustles, a fan turns, a shadow copies the player (and goes with its target), a sign faces
+    // grass rustles, a fan turns, a shadow copies the player (and goes with its target), a sign faces
     // the camera, the cell light turns to a lamp the player enters, the spotlight follows, the UI is
     // deactivated on load, the debug spawner places the player.
     [Fact]

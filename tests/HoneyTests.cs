@@ -15,7 +15,7 @@ public class HoneyTests
         return honey;
     }
 
-    // J17: a pool sinks a player without Metamorphomancy back to the dynamic spawner; the switch lowers the
+    // a pool sinks a player without Metamorphomancy back to the dynamic spawner; the switch lowers the
     // pools (not an independent one), the platform rides the surface, the stair gate opens; platforms cycle.
     [Fact]
     public void HoneyPoolsSinkLowerAndCarryPlatforms()

@@ -5,7 +5,7 @@ using Xunit;
 
 public class HudMapTests
 {
-    // J18: the HP bar follows hit points through its colours; the boss bar; the key counter.
+    // the HP bar follows hit points through its colours; the boss bar; the key counter.
     [Fact]
     public void HudShowsHitPointsBossHealthAndKeys()
     {
@@ -42,7 +42,7 @@ public class HudMapTests
         Assert.Equal("1/5", keys.GetComponentInChildren<Text>().text);
     }
 
-    // J19: the map is made available (trigger, console), toggles with the map key pausing the game,
+    // the map is made available (trigger, console), toggles with the map key pausing the game,
     // and shows the current, visited and unvisited rooms, the marker and the retrieved keys.
     [Fact]
     public void MapShowsRoomsMarkerAndKeys()

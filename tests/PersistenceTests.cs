@@ -5,7 +5,7 @@ using Xunit;
 
 public class PersistenceTests
 {
-    // J5: what was done in a room stays done after leaving it and coming back.
+    // what was done in a room stays done after leaving it and coming back.
     [Fact]
     public void RoomRemembersWhatWasDone()
     {

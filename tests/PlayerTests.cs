@@ -22,7 +22,7 @@ public class PlayerTests
         Host.Step(Scenes.Frame, Mathf.RoundToInt(seconds / Scenes.Frame));
     }
 
-    // J8: the movement input moves the player; the camera follows at its offset.
+    // the movement input moves the player; the camera follows at its offset.
     [Fact]
     public void MovesAndTheCameraFollows()
     {
@@ -36,7 +36,7 @@ public class PlayerTests
         Assert.Equal(p + CameraController.Instance.FollowOffset, cam.transform.position, new Near(0.1f));
     }
 
-    // J9: a dodge thrusts the player forward for a moment; with a broken leg it is a longer, shorter knock-down.
+    // a dodge thrusts the player forward for a moment; with a broken leg it is a longer, shorter knock-down.
     [Fact]
     public void DodgesAndWithABrokenLegIsKnockedDown()
     {
@@ -52,7 +52,7 @@ public class PlayerTests
         Assert.Equal(0, sideways, 2);
     }
 
-    // J10: windup, aim assist to the target nearest the aim, a hit; a chained dash skips the windup and its kill
+    // windup, aim assist to the target nearest the aim, a hit; a chained dash skips the windup and its kill
     // counts in the combo; a dash that hits nothing stuns.
     [Fact]
     public void DashAttacksHitTheBestTargetOrStun()
@@ -98,7 +98,7 @@ public class PlayerTests
         Assert.Same(aimed.gameObject, player.DashTargetObject);
     }
 
-    // J11: the swing hits each hittable in its cone once (a second hit would switch a HitSwitch back off);
+    // the swing hits each hittable in its cone once (a second hit would switch a HitSwitch back off);
     // a swing that hits nothing ends in a microstun.
     [Fact]
     public void StrongAttackHitsTheConeOnceOrMicrostuns()
@@ -121,7 +121,7 @@ public class PlayerTests
         Assert.False(player.PlayerStunned);
     }
 
-    // J12: hits knock back (harder with the attacker's force), lower the spotlight, and every third gives a negative
+    // hits knock back (harder with the attacker's force), lower the spotlight, and every third gives a negative
     // condition (damaged cinematic: zoom, frozen enemies, no harm) shown in the UI; conditions and lost hit points
     // drive the camera's condition effects. No third condition while both slots are full.
     [Fact]
@@ -169,7 +169,7 @@ public class PlayerTests
         Assert.Equal(0.95f, player.GetCreepinessValue(), 3);
     }
 
-    // J13: the heal button (only with a condition) pauses the game with the conditions' buttons to choose from,
+    // the heal button (only with a condition) pauses the game with the conditions' buttons to choose from,
     // the first selected; an axis press chooses the second, submitting it removes its condition, plays the healing
     // sound and unpauses. The freed slot shows the next condition in turn (panic).
     [Fact]
@@ -210,7 +210,7 @@ public class PlayerTests
         Assert.Equal(0.975f, player.GetCreepinessValue(), 3);
     }
 
-    // J14: a lethal hit starts the death cinematic (zoom, frozen enemies, no control); then the player respawns
+    // a lethal hit starts the death cinematic (zoom, frozen enemies, no control); then the player respawns
     // whole at the last spawn point, fading in, with the enemies back where they started.
     [Fact]
     public void DiesAndRespawnsAtTheLastSpawnPoint()
@@ -242,7 +242,7 @@ public class PlayerTests
         Assert.Equal(30, cam.fieldOfView);
     }
 
-    // J15: each of the eight royal jellies, reached, gives its buff, shows its message (one line per interact press),
+    // each of the eight royal jellies, reached, gives its buff, shows its message (one line per interact press),
     // chimes and removes itself when the text box closes; then the buffs' effects.
     [Fact]
     public void RoyalJelliesGiveTheirBuffs()
@@ -297,7 +297,7 @@ public class PlayerTests
         Assert.Equal(144, player.HitPoints);
     }
 
-    // J20: walking onto a switch starts a camera pan: while it lasts the player is locked (no movement, no attacks)
+    // walking onto a switch starts a camera pan: while it lasts the player is locked (no movement, no attacks)
     // and enemies are frozen; afterwards the held input moves the player again.
     [Fact]
     public void ACameraPanLocksThePlayer()

@@ -9,7 +9,7 @@ using Xunit;
 
 public class SceneFlowTests
 {
-    // J1: logos fade in and out, the question and buttons fade in, input picks and clicks a button,
+    // logos fade in and out, the question and buttons fade in, input picks and clicks a button,
     // the reply shows, everything fades out with the music, then Shared (and the first room) loads.
     [Fact]
     public void OpeningAsksThenLoadsTheGame()
@@ -51,7 +51,7 @@ public class SceneFlowTests
         Assert.Equal(0, music.volume);
     }
 
-    // J2: the menu opens on Play; an axis press chooses Exit, whose Submit quits; back on Play, Submit disables it
+    // the menu opens on Play; an axis press chooses Exit, whose Submit quits; back on Play, Submit disables it
     // and loads Shared (which boots the first room).
     [Fact]
     public void MainMenuPlaysAndExits()
@@ -71,7 +71,7 @@ public class SceneFlowTests
         Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.FirstRoom));
     }
 
-    // J4: a doorway, a SwitchSceneTrigger and the console's LoadScene switch rooms behind a camera fade;
+    // a doorway, a SwitchSceneTrigger and the console's LoadScene switch rooms behind a camera fade;
     // an unknown spawn point logs an error and keeps the player where he was.
     [Fact]
     public void RoomSwitchFadesAndWarps()
@@ -115,7 +115,7 @@ public class SceneFlowTests
         Assert.Equal(Vector3.zero, player.position);
     }
 
-    // J6: the game logo, each credit in turn with the open-source notice second, the music fades, then quit.
+    // the game logo, each credit in turn with the open-source notice second, the music fades, then quit.
     [Fact]
     public void ClosingShowsCreditsThenQuits()
     {
@@ -141,7 +141,7 @@ public class SceneFlowTests
         Assert.Equal((0.5f, 0f), (loudest, music.volume));
     }
 
-    // J7: LoadSceneTrigger loads its scene, EndGameTrigger the end scene, each in place of every scene.
+    // LoadSceneTrigger loads its scene, EndGameTrigger the end scene, each in place of every scene.
     [Fact]
     public void LoadSceneAndEndGameTriggersLoadTheirScene()
     {

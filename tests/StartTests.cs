@@ -6,7 +6,7 @@ using Xunit;
 
 public class StartTests
 {
-    // J3: the Shared scene loaded alone loads the first room, showing the loading screen.
+    // the Shared scene loaded alone loads the first room, showing the loading screen.
     [Fact]
     public void SharedAloneBootsIntoTheFirstRoom()
     {
@@ -26,7 +26,7 @@ public class StartTests
         Assert.Equal(spawn.transform.position, Object.FindObjectOfType<Player>().transform.position);
     }
 
-    // J43: the debug console shows, runs commands, recalls history and hides.
+    // the debug console shows, runs commands, recalls history and hides.
     [Fact]
     public void DebugConsoleRunsTypedCommands()
     {

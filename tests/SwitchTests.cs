@@ -5,7 +5,7 @@ using Xunit;
 
 public class SwitchTests
 {
-    // J31: the player steps on, presses and hits switches; each drives its triggers.
+    // the player steps on, presses and hits switches; each drives its triggers.
     [Fact]
     public void SwitchesDriveTheirTriggers()
     {
@@ -66,7 +66,7 @@ public class SwitchTests
         Assert.True(Playing(staySound));
     }
 
-    // J31: a persisted switch restores its triggers on re-entry; a RemoteTrigger drives a RemoteSwitch in another room.
+    // a persisted switch restores its triggers on re-entry; a RemoteTrigger drives a RemoteSwitch in another room.
     [Fact]
     public void SwitchStateOutlivesTheRoom()
     {
@@ -86,7 +86,7 @@ public class SwitchTests
         Assert.True(Scenes.StepUntil(() => SceneManager.GetActiveScene().name == Scenes.FirstRoom && here != null && Playing(here)));
     }
 
-    // J32: a hit switch opens and closes a gate; the gate remembers being open when the room is entered again.
+    // a hit switch opens and closes a gate; the gate remembers being open when the room is entered again.
     [Fact]
     public void GatesOpenCloseAndRemember()
     {
@@ -122,7 +122,7 @@ public class SwitchTests
         Assert.Equal(1, gate.GetComponentInChildren<Animation>()["Opening"].time);
     }
 
-    // J33: hitting the (toggling) switches in the right order fires the finish trigger; a wrong order resets them
+    // hitting the (toggling) switches in the right order fires the finish trigger; a wrong order resets them
     // after the delay and fires the failure trigger.
     [Fact]
     public void HitSwitchPuzzleChecksTheOrder()

@@ -7,7 +7,7 @@ using static SwitchTests;
 
 public class TriggerTests
 {
-    // J34: the stairs pan the camera to their other end and move the player there, unless honey covers that end.
+    // the stairs pan the camera to their other end and move the player there, unless honey covers that end.
     [Fact]
     public void StairsTakeThePlayerToTheOtherEnd()
     {
@@ -40,7 +40,7 @@ public class TriggerTests
         }
     }
 
-    // J35: camera zoom, dolly, screen shakes (timed, and until the switch is left) and a pan with its sound.
+    // camera zoom, dolly, screen shakes (timed, and until the switch is left) and a pan with its sound.
     [Fact]
     public void CameraTriggersMoveTheCamera()
     {
@@ -105,7 +105,7 @@ public class TriggerTests
         Assert.True(Scenes.StepUntil(() => !player.CinematicActive, 35));
     }
 
-    // J37: a key picked up counts on the HUD and adds guilt; keyholes show their keys, and the fifth starts the cutscene
+    // a key picked up counts on the HUD and adds guilt; keyholes show their keys, and the fifth starts the cutscene
     // (again in a new game).
     [Fact]
     public void KeysCountAndTheFifthKeyholeEndsJa()
@@ -155,7 +155,7 @@ public class TriggerTests
         }
     }
 
-    // J38: the dodge tutorial's gate ticks open until its timer ends; the dais takes the player on once all keys are placed.
+    // the dodge tutorial's gate ticks open until its timer ends; the dais takes the player on once all keys are placed.
     [Fact]
     public void DodgeTutorialAndDais()
     {
