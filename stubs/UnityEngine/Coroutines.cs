@@ -56,7 +56,7 @@ namespace UnityEngine
 				yielded = c.owner.gameObject.IsLive ? Start(c.owner, nested) : null;
 			}
 			if (yielded is WaitForSeconds wait) c.resumeTime = Time.time + wait.seconds;
-			if (yielded is WaitForSecondsRealtime realtime) { bool _ = realtime.keepWaiting; }
+			if (yielded is WaitForSecondsRealtime realtime) _ = realtime.keepWaiting;
 			c.waitingOn = yielded;
 		}
 

@@ -444,28 +444,16 @@ namespace UnityEngine
 			return LiveBehaviours().Where(mb => mb.enabledState && Messages.Has(mb, message)).ToList();
 		}
 
-		static Type cameraType;
-		static Type renderTextureType;
-
 		// OnRenderImage on the enabled behaviours of GameObjects with an enabled Camera.
 		static void RenderImages()
 		{
-			cameraType = cameraType ?? typeof(Object).Assembly.GetType("UnityEngine.Camera");
-			renderTextureType = renderTextureType ?? typeof(Object).Assembly.GetType("UnityEngine.RenderTexture");
-			if (cameraType == null) return;
 			foreach (MonoBehaviour mb in EnabledBehaviours("OnRenderImage"))
 			{
-				Component camera = mb.GetComponent(cameraType);
-				if (camera == null || (camera is Behaviour cb && !cb.enabledValue)) continue;
+				Camera camera = mb.GetComponent<Camera>();
+				if (camera == null || !camera.enabledValue) continue;
 				if (!mb.enabledState || mb.destroyed) continue;
-				Messages.Send(mb, "OnRenderImage", NewRenderTexture(), NewRenderTexture());
+				Messages.Send(mb, "OnRenderImage", new RenderTexture(), new RenderTexture());
 			}
-		}
-
-		static object NewRenderTexture()
-		{
-			if (renderTextureType == null || renderTextureType.GetConstructor(Type.EmptyTypes) == null) return null;
-			return Activator.CreateInstance(renderTextureType);
 		}
 	}
 }

@@ -71,7 +71,6 @@ namespace UnityEngine
 		internal static void RunOnGUI()
 		{
 			List<MonoBehaviour> targets = Engine.EnabledBehaviours("OnGUI");
-			Host.GuiLabels.Clear();
 			Pass(targets, new Event { type = EventType.Repaint });
 			foreach (KeyCode key in Input.KeysDownThisFrame())
 			{
